@@ -1,0 +1,7 @@
+using System.Security.Cryptography.X509Certificates;
+namespace GGZYCryptLib
+{
+    public interface ICryptApi:IGGZY_CryptLibApi
+    {
+    }
+}

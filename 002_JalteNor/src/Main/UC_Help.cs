@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using JalteNor.Utilities;
+using JalteNor.Model;
+using Newtonsoft.Json;
+using JalteNor.Api;
+using System.Runtime.InteropServices;
+using Microsoft.Win32;
+using System.Net.NetworkInformation;
+
+namespace JalteNor.Main
+{
+    [ComVisible(true)]
+    public partial class UC_Help : UserControl
+    {
+        public UC_Help()
+        {
+            InitializeComponent();
+            Bind();
+        }
+        RetEntity<List<ContactModel>> retEntity = new RetEntity<List<ContactModel>>();
+
+        public string FileUrl { get; } = Program.configEntity.FileUrl;
+        public string JsonStr { get; set; }
+        public void Bind()
+        {
+            ZhuShouApi.GetZhuShouContactList();
+            JsonStr = CacheApi.GetContactCacheList();
+            if (!string.IsNullOrEmpty(JsonStr))
+            {
+                webBrowser1.Url = new Uri(AppDomain.CurrentDomain.BaseDirectory + "h5/contcat.html");
+                webBrowser1.ObjectForScripting = this;
+            }
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Management;
+using System.Windows.Forms;
+using JalteNor.Model;
+
+namespace JalteNor.Utilities
+{
+    public class USBHelper
+    {
+
+        /// <summary>
+        /// 获取所有 USB 设备。
+        /// </summary>
+        /// <returns>USB 设备的集合。</returns>
+        public static RetEntity<IList<Model.InfoKeyModel>> GetAllUsbDevices()
+        {
+            var res = new RetEntity<IList<Model.InfoKeyModel>>();
+            try
+            {
+                //取所有USB设备
+                IList<Model.InfoKeyModel> lstResult = new List<Model.InfoKeyModel>();
+                string sbSql = "SELECT * FROM Win32_PnPEntity where DeviceID LIKE 'USB%' ";
+
+                ManagementObjectSearcher mosDisks = new ManagementObjectSearcher(sbSql);
+                ManagementObjectCollection moc = mosDisks.Get();
+
+                if (moc != null)
+                {
+                    foreach (ManagementObject mo in moc)
+                    {
+                        string strDID = mo["PNPDeviceID"].ToString();
+                        string strDID2 = mo["PNPDeviceID"].ToString().ToLower();
+                        if (strDID2.IndexOf("usb") > -1 && strDID2.IndexOf("vid_") > -1 && strDID2.IndexOf("pid_") > -1)
+                        {
+                            var vidIndex = strDID2.IndexOf("vid_");
+                            var pidIndex = strDID2.IndexOf("pid_");
+                            // Takes the four characters after each tag, e.g.
+                            // "USB\VID_1234&PID_ABCD\5" gives vid "1234" and pid "ABCD" after
+                            // ToUpper. Fewer than four remaining throws and yields code "500".
+                            string vid = strDID2.Substring(vidIndex + 4, 4);
+                            string pid = strDID2.Substring(pidIndex + 4, 4);
+                            InfoKeyModel info = new InfoKeyModel();
+
+                            info.vid = vid.ToUpper();
+                            info.pid = pid.ToUpper();
+                            // The list is not de-duplicated, so a device listed more than once
+                            // adds one entry each time.
+                            lstResult.Add(info);
+                        }
+                    }
+                }
+
+                // Code "200" is set only when at least one device was found. Otherwise code keeps
+                // its default and only msg is set.
+                if(lstResult.Count>0)
+                {
+                    res.code = "200";
+                    res.data = lstResult;
+                }
+                else
+                {
+                    res.msg = "未获取到USB设备";
+                }
+                
+            }
+            catch(Exception ex)
+            {
+                res.code = "500";
+                res.msg=ex.Message;
+                LogHelper.WriteLog(ex.Message, ex);
+            }
+
+            return res;
+        }
+       
+
+        public static USBControllerDevice[] WhoUSBControllerDevice(EventArrivedEventArgs e)
+        {
+            object o = e.NewEvent["TargetInstance"];
+            ManagementBaseObject mbo = o as ManagementBaseObject;
+            if (mbo != null && mbo.ClassPath.ClassName == "Win32_USBControllerDevice")
+            {
+                // Antecedent and Dependent are WMI object paths. Quotes are removed and the text
+                // between the first and second '=' is kept, e.g. Win32_PnPEntity.DeviceID="X"
+                // gives X.
+                String Antecedent = (mbo["Antecedent"] as string).Replace("\"", string.Empty).Split('=')[1];
+                String Dependent = (mbo["Dependent"] as string).Replace("\"", string.Empty).Split('=')[1];
+                return new USBControllerDevice[]
+                    {
+                        new USBControllerDevice() { Antecedent = Antecedent, Dependent = Dependent }
+                    };
+            }
+            // Null for any event whose target is not a Win32_USBControllerDevice.
+            return null;
+        }
+    }
+}
