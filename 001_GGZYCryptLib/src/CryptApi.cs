@@ -12,7 +12,8 @@ using System.Runtime.InteropServices;
 
 using GGZYCryptLib;
 using System.Web.Script.Serialization;
-using GGZYCryptLib.Model;
+using JalteNor.Model;
+using JalteNor.Utilities;
 using System.Text.RegularExpressions;
 
 namespace GGZYCryptLib

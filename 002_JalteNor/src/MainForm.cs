@@ -1,4 +1,4 @@
-using GGZYCrypt;
+using GGZYCryptLib;
 using GGZYServer;
 using log4net.Core;
 using Newtonsoft.Json;

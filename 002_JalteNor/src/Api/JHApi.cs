@@ -1,5 +1,4 @@
-using GGZYCrypt;
-using GGZYCrypt.Models;
+using GGZYCryptLib;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -34,6 +34,11 @@ namespace JalteNor.Main
             this.webBrowser1.Size = new System.Drawing.Size(900, 460);
             this.webBrowser1.TabIndex = 2;
             // 
+            // timer1
+            // 
+            this.timer1.Interval = 1000;
+            this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
+            // 
             // UC_JHNew
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);

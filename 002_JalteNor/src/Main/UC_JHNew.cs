@@ -1,4 +1,4 @@
-using GGZYCrypt;
+using GGZYCryptLib;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -332,7 +332,7 @@ namespace JalteNor.Main
         public string KeyModelStr { set; get; }
 
         string msg = "";
-        GGZYCrypt.CryptApi cryptApi = new CryptApi();
+        GGZYCryptLib.CryptApi cryptApi = new CryptApi();
         int jhlx = 0;//1为ukey，2为app
         List<PlugsModel> lisPlugs = new List<PlugsModel>();
         private bool TestDriverByCode(string productCode)

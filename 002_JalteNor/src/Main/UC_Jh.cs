@@ -10,7 +10,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using GGZYCrypt;
+using GGZYCryptLib;
 using JalteNor.Api;
 using JalteNor.Model;
 using JalteNor.Utilities;

@@ -1,4 +1,4 @@
-using GGZYCrypt;
+using GGZYCryptLib;
 using GGZYServer;
 using Microsoft.Win32;
 using Newtonsoft.Json;

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Management;
+using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using JalteNor.Model;
 
@@ -74,6 +76,46 @@ namespace JalteNor.Utilities
             return res;
         }
        
+
+        /// <summary>
+        /// 从 jsonPath（支持的UKey类型列表）中找出与已插入USB设备 vid/pid 相同的UKey类型，没有则为 null
+        /// </summary>
+        public static InfoKeyModel GetKeyEntity(string jsonPath)
+        {
+            if (!File.Exists(jsonPath))
+                return null;
+            List<InfoKeyModel> lisKey = new JavaScriptSerializer().Deserialize<List<InfoKeyModel>>(File.ReadAllText(jsonPath));
+            var devices = GetAllUsbDevices();
+            if (lisKey == null || devices.code != "200")
+                return null;
+            foreach (var device in devices.data)
+            {
+                var key = lisKey.Find(p => string.Equals(p.vid, device.vid, StringComparison.OrdinalIgnoreCase) && string.Equals(p.pid, device.pid, StringComparison.OrdinalIgnoreCase));
+                if (key != null)
+                    return key;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// 已插入的USB设备中属于 jsonPath 所列UKey类型的个数
+        /// </summary>
+        public static int GetKeyNum(string jsonPath)
+        {
+            if (!File.Exists(jsonPath))
+                return 0;
+            List<InfoKeyModel> lisKey = new JavaScriptSerializer().Deserialize<List<InfoKeyModel>>(File.ReadAllText(jsonPath));
+            var devices = GetAllUsbDevices();
+            if (lisKey == null || devices.code != "200")
+                return 0;
+            int num = 0;
+            foreach (var device in devices.data)
+            {
+                if (lisKey.Exists(p => string.Equals(p.vid, device.vid, StringComparison.OrdinalIgnoreCase) && string.Equals(p.pid, device.pid, StringComparison.OrdinalIgnoreCase)))
+                    num++;
+            }
+            return num;
+        }
 
         public static USBControllerDevice[] WhoUSBControllerDevice(EventArrivedEventArgs e)
         {

@@ -1,0 +1,41 @@
+using System.IO;
+using System.Text;
+using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Utilities.Encoders;
+
+namespace GGZYCryptLib
+{
+    internal static class SM3Utils
+    {
+        /// <summary>
+        /// 文件 SM3 摘要（十六进制）
+        /// </summary>
+        public static string ComputeSM3(string filePath)
+        {
+            SM3Digest digest = new SM3Digest();
+            byte[] buffer = new byte[81920];
+            using (FileStream fs = File.OpenRead(filePath))
+            {
+                int n;
+                while ((n = fs.Read(buffer, 0, buffer.Length)) > 0)
+                    digest.BlockUpdate(buffer, 0, n);
+            }
+            byte[] hash = new byte[digest.GetDigestSize()];
+            digest.DoFinal(hash, 0);
+            return Hex.ToHexString(hash);
+        }
+
+        /// <summary>
+        /// 字符串（UTF-8）SM3 摘要（十六进制）
+        /// </summary>
+        public static string ComputeStringSM3(string str)
+        {
+            byte[] data = Encoding.UTF8.GetBytes(str);
+            SM3Digest digest = new SM3Digest();
+            digest.BlockUpdate(data, 0, data.Length);
+            byte[] hash = new byte[digest.GetDigestSize()];
+            digest.DoFinal(hash, 0);
+            return Hex.ToHexString(hash);
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Text;
+
+namespace JalteNor.Utilities
+{
+    /// <summary>
+    /// Base64编码
+    /// </summary>
+    public class Base64Helper
+    {
+        /// <summary>
+        /// 按指定编码将字符串转为Base64
+        /// </summary>
+        /// <param name="codeName">编码名称，如utf-8</param>
+        /// <param name="source">原文</param>
+        /// <returns>Base64字符串，失败返回空串</returns>
+        public static string EncodeBase64(string codeName, string source)
+        {
+            try
+            {
+                byte[] bytes = Encoding.GetEncoding(codeName).GetBytes(source);
+                return Convert.ToBase64String(bytes);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.WriteLog("EncodeBase64：" + ex.Message, ex);
+                return "";
+            }
+        }
+    }
+}
