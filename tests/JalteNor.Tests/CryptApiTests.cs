@@ -40,6 +40,8 @@ namespace JalteNor.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("JALTENOR_DEVICES", null);
+            foreach (string json in new[] { "ggzy.json", "ggzyRegex.json", "ggzyApp.json" })
+                File.Delete(sys + "\\" + json);
             Directory.Delete(dir, true);
         }
 

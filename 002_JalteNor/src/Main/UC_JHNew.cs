@@ -94,7 +94,7 @@ namespace JalteNor.Main
 
         public void Refresh()
         {
-            webBrowser1.Document.InvokeScript("qx", null);
+            webBrowser1.Document?.InvokeScript("qx", null);
         }
 
         public void Bind()
