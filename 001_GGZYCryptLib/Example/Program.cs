@@ -57,7 +57,7 @@ namespace CryptApiExample
             if (Show("GGZY_EncryptFileEx2", api.GGZY_EncryptFileEx2(cert, cert, file, enc + "2")))
                 DecryptFile(file, enc + "2");
             if (Show("GGZY_EncryptFile2", api.GGZY_EncryptFile2(file, enc + "b")))
-                Same(file, enc + "b.dec", Show("GGZY_DecryptFile2", api.GGZY_DecryptFile2(enc + "b", enc + "b.dec")));
+                Same(file, enc + "b.dec", Show("  GGZY_DecryptFile2", api.GGZY_DecryptFile2(enc + "b", enc + "b.dec")));
 
             // CA share: certificate holder's code, encryption certificate SN, CA code, SM3 hash of the holder's code
             string sn = x509.SerialNumber;
@@ -79,11 +79,11 @@ namespace CryptApiExample
                     XElement envelope = XElement.Load(zf.GetInputStream(zf.Cast<ZipEntry>().First(p => p.Name.EndsWith(".xml"))));
                     foreach (XElement item in envelope.Descendants("ENCRYPTED_KEY_DATA_ENVELOPE"))
                     {
-                        string sessionKey = Show("GGZY_DecryptDataByPin(ENCRYPTION_KEY)", api.GGZY_DecryptDataByPin((string)item.Element("ENCRYPTION_KEY"), pin));
+                        string sessionKey = Show("  GGZY_DecryptDataByPin(ENCRYPTION_KEY)", api.GGZY_DecryptDataByPin((string)item.Element("ENCRYPTION_KEY"), pin));
                         string encFile = Path.Combine(dir, (string)item.Element("ENCRYPTED_FILE"));
                         using (Stream s = zf.GetInputStream(zf.GetEntry((string)item.Element("ENCRYPTED_FILE"))), f = File.Create(encFile))
                             s.CopyTo(f);
-                        Same(file, encFile + ".dec", Show("CAShare_DecryptFile", api.CAShare_DecryptFile(sessionKey, encFile, encFile + ".dec")));
+                        Same(file, encFile + ".dec", Show("  CAShare_DecryptFile", api.CAShare_DecryptFile(sessionKey, encFile, encFile + ".dec")));
                     }
                 }
             }

@@ -20,7 +20,7 @@ cat > /ggzy.json <<'EOJ'
 {"keyid":"2","keyName":"SM2测试软证书","vid":"A001","pid":"0002","skfPath":"SoftTokenSKF_SM2.dll","provider":"GGZY SoftToken SM2 CSP","raList":[{"raid":"2","raOrgAddr":"GGZY测试SM2证书中心","raKeyword":"GGZY Test SM2 CA"}]}]
 EOJ
 cp "$ROOT"/stubs/Server/data/regex.json /ggzyRegex.json
-echo "[{\"PNPDeviceID\":\"USB\\\\VID_A001&PID_$PID\\\\$SERIAL\",\"token\":\"$TOKENS/$KEY.p12\",\"pin\":\"123456\",\"serial\":\"$SERIAL\"}]" > "$OUT/devices.json"
+printf '[{"PNPDeviceID":"USB\\\\VID_A001&PID_%s\\\\%s","token":"%s","pin":"123456","serial":"%s"}]\n' $PID $SERIAL "$TOKENS/$KEY.p12" $SERIAL > "$OUT/devices.json"
 
 CERT=$3
 if [ -z "$CERT" ]; then

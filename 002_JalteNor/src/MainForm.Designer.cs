@@ -42,6 +42,7 @@ namespace JalteNor
             this.lblPC = new System.Windows.Forms.Label();
             this.lblVersion = new System.Windows.Forms.Label();
             this.notifyIcon1 = new System.Windows.Forms.NotifyIcon(this.components);
+            this.components.Add(this.notifyIcon1); // Mono: NotifyIcon(IContainer) does not add itself, so it would outlive the form
             this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();

@@ -258,7 +258,7 @@ namespace JalteNor
             Log4Helper.WriteLog("A1");
             if (num>0)
             {
-                this.Show();
+                this.Invoke(new Action(this.Show));
 
                 this.PicMenu_Click(picHome, new EventArgs());
                 this.uC_Home.ShowPan(3, "请插入您的UKey");

@@ -139,7 +139,18 @@ namespace System.Management
             {
                 { "TargetInstance", target },
             });
-            EventArrived?.Invoke(this, new EventArrivedEventArgs(newEvent));
+            var args = new EventArrivedEventArgs(newEvent);
+            foreach (Delegate handler in EventArrived?.GetInvocationList() ?? new Delegate[0])
+            {
+                try
+                {
+                    ((EventArrivedEventHandler)handler)(this, args);
+                }
+                catch (Exception)
+                {
+                    // as WMI does, a handler's exception is dropped and the watcher goes on
+                }
+            }
         }
     }
 }

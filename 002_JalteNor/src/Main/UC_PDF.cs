@@ -140,6 +140,7 @@ namespace JalteNor.Main
                         AddInfo("KGClientServer.exe", "检测正常", 0, "");
                         System.Threading.Thread.Sleep(500);
                         AddInfo("KGSignatureService.exe", "检测异常", 1, "DownloadPlug|" + model.id);
+                        t = false;
                     }
 
 
@@ -197,6 +198,10 @@ namespace JalteNor.Main
                             }
 
                         }
+                    }
+                    else
+                    {
+                        t = false;
                     }
             }
             else {

@@ -741,9 +741,9 @@ namespace JalteNor.Main
                 //清理残留证书
                 endCert = cryptApi.GGZY_GetCert(1);
                 endCertCompany = cryptApi.GGZY_GetCertInfo(endCert, 2);
-                // Both values are upper-cased before being passed, so the helper always receives
-                // one casing.
-                List<string> jrCerts = new List<string>() { jrCert.ToUpper(), endCertCompany.ToUpper() };
+                // Both values are lower-cased before being passed, as the helper compares the
+                // store's serials lower-cased.
+                List<string> jrCerts = new List<string>() { jrCert.ToLower(), endCertCompany.ToLower() };
                 bool bClearCert = CertificatesHelper.ClearCacheCerts(jrCerts);
                 // true means something was removed. false is reported as normal.
                 if (bClearCert)

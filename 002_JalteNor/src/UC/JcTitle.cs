@@ -152,9 +152,9 @@ namespace JalteNor.UC
 
         public void ShowOpen()
         {
-            // Invoke lets this be called from a worker thread, but it needs the control's handle
-            // to exist already.
-            this.picBtn.Invoke(new Action(() => {
+            // Invoke lets this be called from a worker thread. It goes through the title, whose
+            // handle exists once it is shown; the hidden button has none yet.
+            this.Invoke(new Action(() => {
                 this.picBtn.Visible = true;
             }));
         }
