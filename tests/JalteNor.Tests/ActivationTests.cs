@@ -8,228 +8,301 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using JalteNor.Api;
 using JalteNor.Main;
 using JalteNor.Model;
 using Microsoft.Win32;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Org.BouncyCastle.Pkcs;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace JalteNor.Tests
 {
-    class PageProxy : RealProxy
-    {
-        public List<string> Calls = new List<string>();
-        public PageProxy(Type t) : base(t) { }
-        public override IMessage Invoke(IMessage msg)
-        {
-            var call = (IMethodCallMessage)msg;
-            if (call.MethodName == "InvokeScript") lock (Calls) Calls.Add((string)call.Args[0]);
-            var mi = call.MethodBase as MethodInfo;
-            object ret = mi != null && mi.ReturnType.IsValueType && mi.ReturnType != typeof(void) ? Activator.CreateInstance(mi.ReturnType) : null;
-            return new ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
-        }
-    }
-
+    /// <summary>
+    /// The activation screen UC_JHNew driven through its public methods in the order its page (h5/jhnew.html)
+    /// calls them, against the server stand-in, the soft tokens and a tester in the phone's place.
+    /// Mono's WebBrowser has no HTML engine: its Document stays null, so every InvokeScript throws and most
+    /// flows stop before their work. The test gives the WebBrowser a document that records the page
+    /// functions called (Page) instead.
+    /// </summary>
     [Collection("UsbKey")]
     public class ActivationTests : IClassFixture<CenterServerFixture>, IDisposable
     {
-        private readonly ITestOutputHelper o;
+        private const string Tel = "13800000001";
+        private const string IdCard = "320102199003071239";
+        private const string Uninstall = "SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\";
+        // the plug-ins GetUkeyInfo and timer1_Tick check for (CA interop control, seal plug-in, mobile-CA app)
+        private static readonly string[] plugIns = { "{C4A16E3A-4999-4828-8052-D4B87251917D}", "{96F003A3-DBEB-49EE-A3C0-2183C22AC635}_is1", "MobileCA_is1" };
+        private readonly List<string> installed = new List<string>();
         private readonly CenterServerFixture center;
-        private readonly string sys = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86);
         private readonly string dir = Path.Combine(Path.GetTempPath(), "ActivationTests_" + Guid.NewGuid().ToString("N"));
-        const string Uninstall = "SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\";
-        static readonly string[] plugKeys = { "{C4A16E3A-4999-4828-8052-D4B87251917D}", "{96F003A3-DBEB-49EE-A3C0-2183C22AC635}_is1", "MobileCA_is1" };
-        List<string> dialogs = new List<string>();
-        List<string> threadExc = new List<string>();
+        private UC_JHNew uc;
+        private readonly Page page = new Page();
+        private readonly Completions completions = new Completions();
+        private readonly List<string> dialogs = new List<string>();
+        private readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
 
-        public ActivationTests(ITestOutputHelper o, CenterServerFixture center)
+        /// <summary>The page's side of InvokeScript: Mono's HtmlDocument passes "eval ('name(args)');" to it.</summary>
+        private class Page : RealProxy
         {
-            this.o = o; this.center = center;
+            public readonly List<string> Calls = new List<string>();
+
+            public Page() : base(Type.GetType("Mono.WebBrowser.DOM.IDocument, Mono.WebBrowser, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756"))
+            {
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                if (call.MethodName == "InvokeScript")
+                    lock (Calls) Calls.Add((string)call.Args[0]);
+                Type ret = ((MethodInfo)call.MethodBase).ReturnType;
+                return new ReturnMessage(ret.IsValueType && ret != typeof(void) ? Activator.CreateInstance(ret) : null, null, 0, call.LogicalCallContext, call);
+            }
+
+            /// <summary>The first page call that starts with start ("name(" or "name(args"), or null.</summary>
+            public string Called(string start)
+            {
+                lock (Calls) return Calls.FirstOrDefault(c => c.StartsWith("eval ('" + start));
+            }
+        }
+
+        /// <summary>
+        /// The UI thread's queue for the workers' completions, run in Wait: Mono's Windows Forms context posts to
+        /// the thread that first used it, which need not be this test's. Like Mono's BeginInvoke, it drops what a
+        /// completion throws (SaveHuiYuan's last call, InvokeScript("qx", null): Mono's HtmlDocument takes no null args).
+        /// </summary>
+        private class Completions : SynchronizationContext
+        {
+            private readonly Queue<Action> queue = new Queue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                lock (queue) queue.Enqueue(() => d(state));
+            }
+
+            public override SynchronizationContext CreateCopy()
+            {
+                return this;
+            }
+
+            public void Run()
+            {
+                Action next;
+                while ((next = Next()) != null)
+                {
+                    try
+                    {
+                        next();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+
+            private Action Next()
+            {
+                lock (queue) return queue.Count > 0 ? queue.Dequeue() : null;
+            }
+        }
+
+        public ActivationTests(CenterServerFixture center)
+        {
+            this.center = center;
+            string sys = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86);
             Directory.CreateDirectory(dir);
             foreach (string driver in new[] { "SoftTokenSKF_RSA.dll", "SoftTokenSKF_SM2.dll" })
                 File.Copy(Path.Combine(CenterServerFixture.Stubs, "UsbKey", driver), sys + "\\" + driver, true);
-            File.Copy(Path.Combine(CenterServerFixture.Stubs, "UsbKey", "GGZYApp.dll"), sys + "\\GGZYApp.dll", true);
             Environment.SetEnvironmentVariable("JALTENOR_DEVICES", Path.Combine(dir, "devices.json"));
-            o.WriteLine("CA " + ZhuShouApi.GetZhuShouCAList().code + " regex " + ZhuShouApi.GetZhuShouRegexList().code + " app " + ZhuShouApi.GetZhuShouAppList().code + " plugs " + ZhuShouApi.GetZhuShouNewPlugList().code);
-            foreach (string k in plugKeys)
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Uninstall + k)) key.SetValue("DisplayVersion", "1.0.0");
+            // what the program fetches at start and on a key's arrival: key types, RA rules, plug-ins
+            ZhuShouApi.GetZhuShouCAList();
+            ZhuShouApi.GetZhuShouRegexList();
+            ZhuShouApi.GetZhuShouNewPlugList();
+            foreach (string plugIn in plugIns.Where(p => Registry.LocalMachine.OpenSubKey(Uninstall + p) == null).ToList())
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Uninstall + plugIn))
+                    key.SetValue("DisplayVersion", "1.0.0");
+                installed.Add(plugIn);
+            }
+        }
+
+        /// <summary>The screen, with the page's document and the completions' queue, on this test's thread.</summary>
+        private void Open()
+        {
+            uc = new UC_JHNew();
+            SynchronizationContext.SetSynchronizationContext(completions);
+            WebBrowser browser = (WebBrowser)uc.Controls[0];
+            object host = typeof(WebBrowserBase).GetField("webHost", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(browser);
+            ConstructorInfo ctor = typeof(HtmlDocument).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic).Single(c => c.GetParameters().Length == 3);
+            typeof(WebBrowser).GetField("document", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(browser, ctor.Invoke(new[] { browser, host, page.GetTransparentProxy() }));
+            // the user reads and closes each message box and MsgForm
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                    dialogs.Add(text != null ? (string)text.GetValue(form) : string.Join("|", form.Controls.Cast<Control>().Select(c => c.Text)));
+                    form.Close();
+                }
+            };
+            closer.Start();
         }
 
         public void Dispose()
         {
-            foreach (string k in plugKeys) Registry.LocalMachine.DeleteSubKeyTree(Uninstall + k, false);
+            closer.Dispose();
+            uc?.Dispose();
+            foreach (string plugIn in installed)
+                Registry.LocalMachine.DeleteSubKeyTree(Uninstall + plugIn, false);
             Environment.SetEnvironmentVariable("JALTENOR_DEVICES", null);
             Directory.Delete(dir, true);
         }
 
-        void Plug(string key)
+        private void Plug(string key)
         {
             string token = Path.Combine(CenterServerFixture.Stubs, "UsbKey", "tokens", key + ".p12");
             string serial = key.ToUpper() + "0001";
             File.WriteAllText(Path.Combine(dir, "devices.json"), $@"[{{""PNPDeviceID"":""USB\\VID_A001&PID_000{(key == "rsa" ? 1 : 2)}\\{serial}"",""token"":""{token}"",""pin"":""123456"",""serial"":""{serial}""}}]");
         }
 
-        PageProxy Page(UC_JHNew uc)
+        /// <summary>Runs the UI thread's messages (the workers' completions, the timers) until done.</summary>
+        private void Wait(Func<bool> done)
         {
-            WebBrowser wb = (WebBrowser)uc.Controls[0];
-            Type idoc = Type.GetType("Mono.WebBrowser.DOM.IDocument, Mono.WebBrowser, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756");
-            PageProxy p = new PageProxy(idoc);
-            object host = typeof(WebBrowserBase).GetField("webHost", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wb);
-            ConstructorInfo ctor = typeof(HtmlDocument).GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic).Single(c => c.GetParameters().Length == 3);
-            typeof(WebBrowser).GetField("document", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wb, ctor.Invoke(new object[] { wb, host, p.GetTransparentProxy() }));
-            return p;
-        }
-
-        void Pump(Func<bool> until, int ms = 30000)
-        {
-            var sw = Stopwatch.StartNew();
-            while (!until() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
-        }
-
-        UC_JHNew NewControl()
-        {
-            UC_JHNew uc = new UC_JHNew();
-            Application.ThreadException += (s, e) => { lock (threadExc) threadExc.Add(e.Exception.ToString()); };
-            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 };
-            t.Tick += (s, e) =>
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done())
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                {
-                    FieldInfo mt = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-                    lock (dialogs) dialogs.Add(f.GetType().Name + ": " + f.Text + " | " + (mt != null ? mt.GetValue(f) : "") + string.Join(" | ", f.Controls.Cast<Control>().Select(c => c.Text)));
-                    f.Close();
-                }
-            };
-            t.Start();
-            return uc;
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
+                Application.DoEvents();
+                completions.Run();
+                Thread.Sleep(20);
+            }
         }
 
-        string Get(string path) => new WebClient { Encoding = Encoding.UTF8 }.DownloadString(center.Server.BaseUrl + path);
-
-        void Dump(PageProxy p)
+        private JToken Get(string path)
         {
-            if (p != null) foreach (var c in p.Calls) o.WriteLine("page: " + (c.Length > 300 ? c.Substring(0, 300) : c));
-            foreach (var d in dialogs) o.WriteLine("dialog: " + d);
-            foreach (var d in threadExc) o.WriteLine("threadexc: " + d);
+            return JObject.Parse(new WebClient { Encoding = Encoding.UTF8 }.DownloadString(center.Server.BaseUrl + path))["data"];
+        }
+
+        /// <summary>The SMS step: the code is sent, the tester reads it from the server, the persons of the phone are listed.</summary>
+        private string SmsCode()
+        {
+            uc.SendYzm(Tel, "btnYzm");
+            Wait(() => uc.yzmStr != "" && Get("/dev-api/hlht/msg/list?tel=" + Tel)?[0]["message"].ToString().Contains("您的验证码" + uc.yzmStr) == true);
+            string code = Regex.Match(Get("/dev-api/hlht/msg/list?tel=" + Tel)[0]["message"].ToString(), "您的验证码([0-9]+)").Groups[1].Value;
+            uc.Cx(Tel, code);
+            Wait(() => page.Called("showList(") != null);
+            return code;
+        }
+
+        private HuiYuanInfoModel ActiveMember()
+        {
+            return Assert.Single(JHApi.GetHuiYuanList(IdCard, "2").data, m => m.auditstatus == "3");
+        }
+
+        private static string Cert(string token)
+        {
+            Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+            using (FileStream fs = File.OpenRead(Path.Combine(CenterServerFixture.Stubs, "UsbKey", "tokens", token)))
+                store.Load(fs, "123456".ToCharArray());
+            return Convert.ToBase64String(store.GetCertificate(store.Aliases.Cast<string>().First(store.IsKeyEntry)).Certificate.GetEncoded());
         }
 
         [Fact]
-        public void ScratchUnitKeyFlow()
+        public void SmsCodeKeptAndPersonsOfThePhoneListed()
+        {
+            Open();
+            // the code the tester read from the server is the one the screen checks
+            string code = SmsCode();
+            Assert.Equal(uc.yzmStr, code);
+            Assert.NotNull(page.Called("showDjs(\"btnYzm\")"));
+            Assert.Contains("\"usercode\":\"" + IdCard + "\"", page.Called("showList("));
+            Assert.Contains("\"usertype\":\"2\"", page.Called("showList("));
+        }
+
+        [Fact]
+        public void UnitKeyFoundInZtkAndRead()
         {
             Plug("rsa");
-            UC_JHNew uc = NewControl();
-            PageProxy p = Page(uc);
+            Open();
             uc.GetUkeyNum();
+            Assert.NotNull(page.Called("showPin("));
             uc.VerifyPin("123456");
-            Pump(() => p.Calls.Any(c => c.Contains("showList")));
+            // a unit's certificate: CxDW lists its legal entity from the ZTK, with the certificate record
+            Wait(() => page.Called("showList(") != null);
+            Assert.Contains("\"usercode\":\"91320100MA1TE5T01Q\"", page.Called("showList("));
+            Assert.Contains("\"SERIAL_NUMBER\":\"2A01\"", page.Called("showList("));
+
             uc.GetUkeyInfo("南京测试建设有限公司", "91320100MA1TE5T01Q");
-            Pump(() => p.Calls.Any(c => c.Contains("setUkeyInfo")) || dialogs.Count > 0);
-            o.WriteLine("KeyModelStr " + uc.KeyModelStr);
-            uc.yzmStr = "1234";
-            uc.SaveHuiYuan("", "南京测试建设有限公司", "91320100MA1TE5T01Q", "张三", "13800000001", "1234");
-            var sw = Stopwatch.StartNew();
-            Pump(() => { if (sw.ElapsedMilliseconds % 2000 < 25) o.WriteLine(sw.ElapsedMilliseconds + " forms " + Application.OpenForms.Count + " calls " + p.Calls.Count); return dialogs.Count > 0; }, 8000);
-            Pump(() => false, 1000);
-            Dump(p);
+            Wait(() => page.Called("setUkeyInfo(") != null);
+            JObject key = JObject.Parse(uc.KeyModelStr);
+            Assert.Equal("2A01", (string)key["serialNumber"]);
+            Assert.Equal("RSA0001", (string)key["keySN"]);
+            Assert.Equal(JTokenType.Null, key["sealList"].Type);
+            Assert.EndsWith("\"张三\",\"13800000001\")');", page.Called("setUkeyInfo("));
+            Assert.Empty(dialogs);
         }
 
         [Fact]
-        public void ScratchPersonFlow()
+        public void PersonActivatedWithSm2Key()
         {
             Plug("sm2");
-            UC_JHNew uc = NewControl();
-            PageProxy p = Page(uc);
-            string tel = "13800000001";
-            uc.SendYzm(tel, "btn");
-            Pump(() => Get("/dev-api/hlht/msg/list?tel=" + tel).Contains(uc.yzmStr) && uc.yzmStr != "");
-            o.WriteLine("sms " + Get("/dev-api/hlht/msg/list?tel=" + tel));
-            uc.Cx(tel, uc.yzmStr);
-            Pump(() => p.Calls.Any(c => c.Contains("showList")));
+            Open();
+            string code = SmsCode();
             uc.GetUkeyNum();
             uc.VerifyPin("123456");
-            uc.GetUkeyInfo("张三", "320102199003071239");
-            Pump(() => p.Calls.Any(c => c.Contains("setUkeyInfo")) || dialogs.Count > 0);
-            uc.SaveHuiYuan("", "张三", "320102199003071239", "张三", tel, "");
-            Pump(() => dialogs.Count > 0);
-            Pump(() => false, 1000);
-            Dump(p);
-            o.WriteLine(JsonConvertDump(JHApi.GetHuiYuanList("320102199003071239", "2")));
-            o.WriteLine(JsonConvertDump(JHApi.GetCAList(new HuiYuanInfoModel { dognum = "3B01", legal_code = "320102199003071239" })));
+            Assert.NotNull(page.Called("showdiv(\"div1\")"));
+            uc.GetUkeyInfo("张三", IdCard);
+            Wait(() => page.Called("setUkeyInfo(") != null);
+            uc.SaveHuiYuan("3B01", "张三", IdCard, "张三", Tel, code);
+            Wait(() => dialogs.Count > 0);
+
+            Assert.Contains("激活成功！", dialogs.Single());
+            HuiYuanInfoModel member = ActiveMember();
+            Assert.Equal(new[] { "3B01", "SM20001", "88", "dw-0003", Tel }, new[] { member.dognum, member.devicenum, member.usertype, member.danweiguid, member.phone_number });
+            CAModel ca = Assert.Single(JHApi.GetCAList(member).data, c => c.auditstatus == "3");
+            Assert.Equal(member.rowguid, ca.rowguid);
+            Assert.Equal("GGZY Test SM2 CA", ca.dogsender_unit);
         }
 
-        static string JsonConvertDump(object x) => Newtonsoft.Json.JsonConvert.SerializeObject(x).Substring(0, Math.Min(1500, Newtonsoft.Json.JsonConvert.SerializeObject(x).Length));
-
         [Fact]
-        public void ScratchMobileFlow()
+        public void MobileCertificateFromThePhoneRegistered()
         {
-            UC_JHNew uc = NewControl();
-            PageProxy p = Page(uc);
-            string tel = "13800000001";
-            uc.SendYzm(tel, "btn");
-            Pump(() => uc.yzmStr != "" && Get("/dev-api/hlht/msg/list?tel=" + tel).Contains(uc.yzmStr));
-            uc.Cx(tel, uc.yzmStr);
-            Pump(() => p.Calls.Any(c => c.Contains("showList")));
+            Open();
+            string code = SmsCode();
             uc.GetQrCode();
-            string list = Get("/dev-api/app/qrcode/list");
-            o.WriteLine("qr list " + list.Substring(0, Math.Min(400, list.Length)));
-            string uuid = Newtonsoft.Json.Linq.JObject.Parse(list)["data"].Last["uuid"].ToString();
-            string sign = Cert("sm2.p12"), enc = Cert("sm2.enc.p12");
-            string answer = Newtonsoft.Json.JsonConvert.SerializeObject(new { uuid, type = "09", code = "200", msg = "ok", data = new { appKeyId = "mobileca-test", certBase64 = sign, encryptCertBase64 = enc, seals = new[] { new { signName = "张三", signImg = "R0lGODlhAQABAAAAACw=", signExt = "gif", signWidth = "4", signHeight = "2", signType = "2" } } } });
-            var wc = new WebClient { Encoding = Encoding.UTF8 };
-            wc.Headers[HttpRequestHeader.ContentType] = "application/json";
-            o.WriteLine("answer " + wc.UploadString(center.Server.BaseUrl + "/dev-api/app/qrcode/answer", answer));
-            Pump(() => p.Calls.Any(c => c.Contains("setAppInfo")) || dialogs.Count > 0);
-            uc.SaveHuiYuan("", "张三", "320102199003071239", "张三", tel, "");
-            Pump(() => dialogs.Count > 0);
-            Pump(() => false, 1000);
-            Dump(p);
-            o.WriteLine(JsonConvertDump(JHApi.GetHuiYuanList("320102199003071239", "2")));
-            o.WriteLine(JsonConvertDump(JHApi.ListByKeySn("3B01")));
-        }
+            Assert.NotNull(page.Called("showQrCode("));
+            JToken session = Get("/dev-api/app/qrcode/list")[0];
+            Assert.Equal("09", session["type"].ToString());
 
-        string Try(Action a) { try { a(); return "ok"; } catch (Exception ex) { return ex.GetType().Name + (ex.InnerException != null ? "/" + ex.InnerException.GetType().Name : "") + " " + ex.StackTrace.Split('\n').FirstOrDefault(l => l.Contains("UC_JHNew")); } }
+            // the phone app answers the session with its certificates and seals
+            string signCert = Cert("sm2.p12");
+            string answer = JsonConvert.SerializeObject(new
+            {
+                uuid = session["uuid"].ToString(), type = "09", code = "200", msg = "",
+                data = new
+                {
+                    appKeyId = "mobileca-test", certBase64 = signCert, encryptCertBase64 = Cert("sm2.enc.p12"),
+                    seals = new[] { new SealInfoVo { signName = "张三", signImg = "R0lGODlhAQABAAAAACw=", signExt = "gif", signWidth = "4", signHeight = "2", signType = "2" } }
+                }
+            });
+            WebClient phone = new WebClient { Encoding = Encoding.UTF8 };
+            phone.Headers[HttpRequestHeader.ContentType] = "application/json";
+            phone.UploadString(center.Server.BaseUrl + "/dev-api/app/qrcode/answer", answer);
+            Wait(() => page.Called("setAppInfo(") != null);
+            Assert.EndsWith(",\"张三\",\"" + IdCard + "\",\"\")');", page.Called("setAppInfo("));
 
-        [Fact]
-        public void ScratchNoPage()
-        {
-            Plug("rsa");
-            UC_JHNew uc = NewControl();
-            string tel = "13800000009";
-            o.WriteLine("GetUkeyNum " + Try(uc.GetUkeyNum));
-            o.WriteLine("VerifyPin " + Try(() => uc.VerifyPin("123456")));
-            o.WriteLine("VerifyPin bad " + Try(() => uc.VerifyPin("000000")));
-            o.WriteLine("SendYzm " + Try(() => uc.SendYzm(tel, "btn")) + " yzm='" + uc.yzmStr + "'");
-            Pump(() => false, 2000);
-            o.WriteLine("sms " + Get("/dev-api/hlht/msg/list?tel=" + tel));
-            uc.yzmStr = "1234";
-            o.WriteLine("Cx " + Try(() => uc.Cx("13800000001", "1234")));
-            o.WriteLine("CxDW " + Try(() => uc.CxDW("91320100MA1TE5T01Q")));
-            Pump(() => threadExc.Count > 0);
-            o.WriteLine("GetUkeyInfo " + Try(() => uc.GetUkeyInfo("南京测试建设有限公司", "91320100MA1TE5T01Q")));
-            Pump(() => threadExc.Count > 1);
-            o.WriteLine("KeyModelStr " + (uc.KeyModelStr ?? "null").Length);
-            o.WriteLine("SaveHuiYuan " + Try(() => uc.SaveHuiYuan("", "南京测试建设有限公司", "91320100MA1TE5T01Q", "张三", "13800000001", "1234")));
-            Pump(() => dialogs.Count > 0);
-            Pump(() => false, 1000);
-            o.WriteLine("GetQrCode " + Try(uc.GetQrCode));
-            var timer = (System.Windows.Forms.Timer)typeof(UC_JHNew).GetField("timer1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(uc);
-            o.WriteLine("timer " + timer.Enabled + " qr " + Get("/dev-api/app/qrcode/list"));
-            UC_JHNew uc2 = new UC_JHNew();
-            o.WriteLine("SaveHuiYuan person " + Try(() => uc2.SaveHuiYuan("", "张三", "320102199003071239", "张三", "13800000001", "")));
-            Dump(null);
-        }
-
-        string Cert(string file)
-        {
-            var store = new Pkcs12StoreBuilder().Build();
-            using (var fs = File.OpenRead(Path.Combine(CenterServerFixture.Stubs, "UsbKey", "tokens", file)))
-                store.Load(fs, "123456".ToCharArray());
-            string alias = store.Aliases.Cast<string>().First(store.IsKeyEntry);
-            return Convert.ToBase64String(store.GetCertificate(alias).Certificate.GetEncoded());
+            uc.SaveHuiYuan("", "张三", IdCard, "张三", Tel, code);
+            Wait(() => dialogs.Count > 0);
+            Assert.Contains("激活成功！", dialogs.Single());
+            HuiYuanInfoModel member = ActiveMember();
+            Assert.Equal(signCert, member.signcert);
+            Assert.Null(member.devicenum);
+            Assert.Equal("张三", Assert.Single(JHApi.ListByKeySn("3B01").data.data).signName);
         }
     }
 }

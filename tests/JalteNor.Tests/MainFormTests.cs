@@ -19,6 +19,14 @@ namespace JalteNor.Tests
     {
         private MainForm form;
 
+        public MainFormTests()
+        {
+            // Under Mono the test domain's BaseDirectory lacks the trailing '/' that the program's has;
+            // UC_ChaJian appends "h5/js/..." to it and would stop at a warning box.
+            AppDomainSetup setup = (AppDomainSetup)typeof(AppDomain).GetMethod("getSetup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(AppDomain.CurrentDomain, null);
+            setup.ApplicationBase = setup.ApplicationBase.TrimEnd('/') + "/";
+        }
+
         private T Read<T>(Func<T> read)
         {
             return (T)form.Invoke(read);
@@ -44,16 +52,18 @@ namespace JalteNor.Tests
         public void StartsWithSixTabsEachShowingItsScreenAndTheTrayMenuShowsAndExits()
         {
             Program.Init();
+            ManualResetEvent shown = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
             {
                 form = new MainForm();
+                form.Shown += (s, e) => shown.Set();
                 Application.Run(form);
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
             try
             {
-                Assert.True(SpinWait.SpinUntil(() => form != null && form.IsHandleCreated, 20000));
+                Assert.True(shown.WaitOne(20000));
                 Assert.Equal("南京公共资源交易", Read(() => Find("labAppTitle").Text));
                 Assert.Equal("CA互联互通助手", Read(() => Find("labAPPNAME").Text));
                 Assert.Equal("当前版本：1.0.1", Read(() => Find("lblVersion").Text));

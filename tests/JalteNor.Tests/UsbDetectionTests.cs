@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Management;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using JalteNor.Api;
 using JalteNor.Utilities;
@@ -22,15 +24,19 @@ namespace JalteNor.Tests
         private readonly string sys = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86);
         private readonly string devices = Path.Combine(Path.GetTempPath(), "UsbDetectionTests_" + Guid.NewGuid().ToString("N") + ".json");
         private MainForm form;
+        private SynchronizationContext sync;
 
         private void Plug(string device)
         {
             File.WriteAllText(devices, "[" + Mouse + (device == null ? "" : "," + device) + "]");
         }
 
+        /// <summary>Runs on the form's thread; a form stuck (as when shown from the watcher's thread) fails the test.</summary>
         private T Read<T>(Func<T> read)
         {
-            return (T)form.Invoke(read);
+            IAsyncResult call = form.BeginInvoke(read);
+            Assert.True(call.AsyncWaitHandle.WaitOne(10000), "the window does not answer");
+            return (T)form.EndInvoke(call);
         }
 
         /// <summary>A control of the form, or of the home tab (added to the form by MainForm_Load).</summary>
@@ -61,9 +67,11 @@ namespace JalteNor.Tests
             return Front("panNoKey") && Read(() => Find("labNoKey").Text) == msg;
         }
 
-        private static void Click(Control c)
+        /// <summary>Clicks c; gives whether the window is still visible.</summary>
+        private bool Click(Control c)
         {
             typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
+            return form.Visible;
         }
 
         [Fact]
@@ -79,9 +87,11 @@ namespace JalteNor.Tests
             Thread ui = new Thread(() =>
             {
                 form = new MainForm();
+                sync = SynchronizationContext.Current;
                 Application.Run(form);
             });
             ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
             ui.Start();
             try
             {
@@ -90,9 +100,8 @@ namespace JalteNor.Tests
                 WaitFor(() => NoKey("请插入系统支持的UKey"));
 
                 // the user is on another tab and closed the window to the tray
-                form.Invoke(new Action(() => Click(Find("picYjjc"))));
-                form.Invoke(new Action(() => Click(Find("picClose"))));
-                Assert.False(Read(() => form.Visible));
+                Read(() => Click(Find("picYjjc")));
+                Assert.False(Read(() => Click(Find("picClose"))));
 
                 string token = Path.Combine(CenterServerFixture.Stubs, "UsbKey", "tokens", "rsa.p12").Replace("\\", "\\\\");
                 Plug(@"{""PNPDeviceID"":""USB\\VID_A001&PID_0001\\RSA0001"",""token"":""" + token + @""",""pin"":""123456"",""serial"":""RSA0001""}");
@@ -109,13 +118,23 @@ namespace JalteNor.Tests
             }
             finally
             {
-                // the watchers would go on scanning for the later tests' devices files
-                object helper = typeof(MainForm).GetField("watcherHelper", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-                foreach (string name in new[] { "insertWatcher", "removeWatcher" })
-                    ((ManagementEventWatcher)typeof(USBWatcherHelper).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(helper)).Stop();
-                form.Invoke(new Action(() => { foreach (Form f in Application.OpenForms) { string t = f.GetType().FullName + "|" + f.Text; foreach (Control c in f.Controls) t += "|" + c.GetType().Name + ":" + c.Text; File.AppendAllText("/tmp/usb5/forms.txt", t + "\n"); } }));
-                form.Invoke(new Action(form.Close));
-                ui.Join();
+                // bounded, so that a stuck window fails the test instead of hanging the run
+                Task.Run(() =>
+                {
+                    // the watchers would go on scanning for the later tests' devices files
+                    object helper = typeof(MainForm).GetField("watcherHelper", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                    foreach (string name in new[] { "insertWatcher", "removeWatcher" })
+                        ((ManagementEventWatcher)typeof(USBWatcherHelper).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(helper)).Stop();
+                    // first any message box that a tab left open (the test host's BaseDirectory has no trailing
+                    // slash, so UC_ChaJian's page load warns), then the form's message loop
+                    form.Invoke(new Action(() =>
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                            f.Close();
+                    }));
+                    while (!ui.Join(300))
+                        sync.Post(_ => Application.ExitThread(), null);
+                }).Wait(20000);
                 Environment.SetEnvironmentVariable("JALTENOR_DEVICES", null);
                 File.Delete(devices);
             }
