@@ -1,6 +1,9 @@
 // Stand-in for the local certificate service JalteNorService.exe (see HttpServer.cs).
 // Start: mono JalteNorService.exe   (JalteNor starts it from its own folder)
 using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace GGZYServer
@@ -8,6 +11,20 @@ namespace GGZYServer
     internal static class Program
     {
         private static int Main(string[] args)
+        {
+            // JalteNor starts it as "<folder>\\JalteNorService.exe"; Mono then takes the folder before the last '/' as the
+            // program's own, so the libraries beside the exe are looked up here.
+            string dir = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location.Replace('\\', '/'));
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+            {
+                string file = Path.Combine(dir, new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
+            return Run();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int Run()
         {
             HttpServer server = new HttpServer();
             try
