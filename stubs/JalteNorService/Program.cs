@@ -12,7 +12,7 @@ namespace GGZYServer
     {
         private static int Main(string[] args)
         {
-            // JalteNor starts it as "<folder>\\JalteNorService.exe"; Mono then takes the folder before the last '/' as the
+            // JalteNor starts it as "<folder>\JalteNorService.exe"; Mono then takes the folder before the last '/' as the
             // program's own, so the libraries beside the exe are looked up here.
             string dir = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location.Replace('\\', '/'));
             AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>

@@ -73,8 +73,8 @@ namespace JalteNor.Tests
 
         /// <summary>
         /// The UI thread's queue for the workers' completions, run in Wait: Mono's Windows Forms context posts to
-        /// the thread that first used it, which need not be this test's. Like Mono's BeginInvoke, it drops what a
-        /// completion throws (SaveHuiYuan's last call, InvokeScript("qx", null): Mono's HtmlDocument takes no null args).
+        /// the thread that first used it, which need not be this test's. It drops, as Mono's BeginInvoke does, the
+        /// exception of SaveHuiYuan's last call, InvokeScript("qx", null): Mono's HtmlDocument takes no null args.
         /// </summary>
         private class Completions : SynchronizationContext
         {
@@ -99,7 +99,7 @@ namespace JalteNor.Tests
                     {
                         next();
                     }
-                    catch (Exception)
+                    catch (NullReferenceException ex) when (ex.StackTrace.Contains("HtmlDocument.InvokeScript"))
                     {
                     }
                 }
