@@ -1,7 +1,7 @@
 #!/bin/sh
 # Starts JalteNor under Mono (after `dotnet build JalteNor.sln`), with what it needs from stubs/:
 # the centre's server stand-in on 127.0.0.1:8091 (JalteNor.exe.config points there; one already running
-# is used), the key's driver files in the system folder (/ under Mono, as the driver's installer would put
+# is used), the key's driver files and the mobile-CA app DLL in the system folder (/ under Mono, as the driver's installer would put
 # them in SysWOW64) and the devices file JALTENOR_DEVICES: a USB mouse and the rsa or sm2 soft token, or
 # no key. Editing that file plugs and unplugs keys while the program runs.
 #   stubs/start.sh [rsa|sm2|none]
@@ -19,7 +19,7 @@ if [ -z "$JALTENOR_DEVICES" ]; then
 	*) printf '[%s]\n' "$MOUSE" > "$DEVICES" ;;
 	esac
 fi
-cp "$ROOT"/stubs/UsbKey/SoftTokenSKF_RSA.dll "$ROOT"/stubs/UsbKey/SoftTokenSKF_SM2.dll /
+cp "$ROOT"/stubs/UsbKey/SoftTokenSKF_RSA.dll "$ROOT"/stubs/UsbKey/SoftTokenSKF_SM2.dll "$ROOT"/stubs/UsbKey/GGZYApp.dll /
 
 if ! curl -s -o /dev/null http://127.0.0.1:8091/; then
 	mono "$ROOT/stubs/Server/bin/Debug/net48/CenterServer.exe" > "$OUT/CenterServer.log" 2>&1 &
