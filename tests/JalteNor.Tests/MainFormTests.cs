@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Management;
 using System.Reflection;
@@ -51,6 +52,10 @@ namespace JalteNor.Tests
         [Fact]
         public void StartsWithSixTabsEachShowingItsScreenAndTheTrayMenuShowsAndExits()
         {
+            // a USB mouse is plugged, no key
+            string devices = Path.Combine(Path.GetTempPath(), "MainFormTests.devices.json");
+            File.WriteAllText(devices, @"[{""PNPDeviceID"":""USB\\VID_046D&PID_C077\\5&1A2B3C4D&0&1""}]");
+            Environment.SetEnvironmentVariable("JALTENOR_DEVICES", devices);
             Program.Init();
             ManualResetEvent shown = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
@@ -67,6 +72,8 @@ namespace JalteNor.Tests
                 Assert.Equal("南京公共资源交易", Read(() => Find("labAppTitle").Text));
                 Assert.Equal("CA互联互通助手", Read(() => Find("labAPPNAME").Text));
                 Assert.Equal("当前版本：1.0.1", Read(() => Find("lblVersion").Text));
+                // the first scan (MainForm_Shown) has ended on the home tab
+                Assert.True(SpinWait.SpinUntil(() => Read(() => form.uC_Home.Controls.Find("labNoKey", true)[0].Text) == "请插入系统支持的UKey", 20000));
 
                 // each header tab brings its panel to the front, holding its screen
                 var tabs = new[] {
@@ -92,6 +99,7 @@ namespace JalteNor.Tests
             }
             finally
             {
+                Environment.SetEnvironmentVariable("JALTENOR_DEVICES", null);
                 // the USB watchers would go on scanning for the later tests' devices files
                 object helper = typeof(MainForm).GetField("watcherHelper", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
                 foreach (string name in new[] { "insertWatcher", "removeWatcher" })
