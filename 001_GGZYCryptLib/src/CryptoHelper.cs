@@ -37,7 +37,7 @@ namespace GGZYCryptLib
         /// <summary>证书公钥直接加密（RSA PKCS#1 v1.5 或 SM2 C1C3C2），Base64</summary>
         public static string EncStr4BC(string sData, string sCert)
         {
-            return Convert.ToBase64String(PublicEncrypt(X509Helper.ReadCert(sCert), Encoding.UTF8.GetBytes(sData)));
+            return Convert.ToBase64String(RsaOrSm2(true, X509Helper.ReadCert(sCert).GetPublicKey(), Encoding.UTF8.GetBytes(sData)));
         }
 
         /// <summary>
@@ -127,17 +127,20 @@ namespace GGZYCryptLib
             return token;
         }
 
-        private static byte[] PublicEncrypt(X509Certificate cert, byte[] data)
+        /// <summary>
+        /// RSA PKCS#1 v1.5 或 SM2 C1C3C2（按密钥类型）：用证书公钥加密，或（USBKey 内）用私钥解密
+        /// </summary>
+        public static byte[] RsaOrSm2(bool encrypt, AsymmetricKeyParameter key, byte[] data)
         {
-            AsymmetricKeyParameter key = cert.GetPublicKey();
-            if (X509Helper.IsSm2(cert))
+            ICipherParameters param = encrypt ? new ParametersWithRandom(key, new SecureRandom()) : (ICipherParameters)key;
+            if (key is ECKeyParameters)
             {
                 SM2Engine engine = new SM2Engine(SM2Engine.Mode.C1C3C2);
-                engine.Init(true, new ParametersWithRandom(key, new SecureRandom()));
+                engine.Init(encrypt, param);
                 return engine.ProcessBlock(data, 0, data.Length);
             }
             Pkcs1Encoding rsa = new Pkcs1Encoding(new RsaEngine());
-            rsa.Init(true, new ParametersWithRandom(key, new SecureRandom()));
+            rsa.Init(encrypt, param);
             return rsa.ProcessBlock(data, 0, data.Length);
         }
 
@@ -156,7 +159,7 @@ namespace GGZYCryptLib
                 recipients.Add(new RecipientInfo(new KeyTransRecipientInfo(
                     new RecipientIdentifier(new IssuerAndSerialNumber(cert.IssuerDN, cert.SerialNumber)),
                     new AlgorithmIdentifier(keyAlg),
-                    new DerOctetString(PublicEncrypt(cert, key)))));
+                    new DerOctetString(RsaOrSm2(true, cert.GetPublicKey(), key)))));
             }
             EncryptedContentInfo content = new EncryptedContentInfo(CmsObjectIdentifiers.Data,
                 new AlgorithmIdentifier(GMObjectIdentifiers.sms4_cbc, new DerOctetString(iv)),

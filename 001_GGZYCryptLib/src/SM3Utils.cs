@@ -12,17 +12,7 @@ namespace GGZYCryptLib
         /// </summary>
         public static string ComputeSM3(string filePath)
         {
-            SM3Digest digest = new SM3Digest();
-            byte[] buffer = new byte[81920];
-            using (FileStream fs = File.OpenRead(filePath))
-            {
-                int n;
-                while ((n = fs.Read(buffer, 0, buffer.Length)) > 0)
-                    digest.BlockUpdate(buffer, 0, n);
-            }
-            byte[] hash = new byte[digest.GetDigestSize()];
-            digest.DoFinal(hash, 0);
-            return Hex.ToHexString(hash);
+            return Hash(File.ReadAllBytes(filePath));
         }
 
         /// <summary>
@@ -30,7 +20,11 @@ namespace GGZYCryptLib
         /// </summary>
         public static string ComputeStringSM3(string str)
         {
-            byte[] data = Encoding.UTF8.GetBytes(str);
+            return Hash(Encoding.UTF8.GetBytes(str));
+        }
+
+        private static string Hash(byte[] data)
+        {
             SM3Digest digest = new SM3Digest();
             digest.BlockUpdate(data, 0, data.Length);
             byte[] hash = new byte[digest.GetDigestSize()];

@@ -25,8 +25,6 @@ namespace GGZYCryptLib
         public static bool DecryptFile(string sSrcFileName, string sDstFileName, string sKey)
         {
             byte[] data = File.ReadAllBytes(sSrcFileName);
-            if (data.Length < 32)
-                return false;
             byte[] iv = new byte[16];
             byte[] enc = new byte[data.Length - 16];
             System.Array.Copy(data, iv, 16);

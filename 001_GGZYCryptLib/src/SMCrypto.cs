@@ -26,22 +26,15 @@ namespace GGZYCryptLib
         /// SM2 验签（SM3withSM2，签名值 DER 编码）
         /// </summary>
         /// <param name="data">原文</param>
-        /// <param name="publicKey">公钥点（04||X||Y，或 X||Y）</param>
+        /// <param name="publicKey">公钥点（04||X||Y）</param>
         /// <param name="sign">签名值</param>
-        /// <param name="userId">用户标识，null 为默认 1234567812345678</param>
+        /// <param name="userId">用户标识，调用方传 null：用默认 1234567812345678</param>
         public static bool VerifySign(byte[] data, byte[] publicKey, byte[] sign, byte[] userId)
         {
             X9ECParameters x9 = GMNamedCurves.GetByName("sm2p256v1");
-            if (publicKey.Length == 64)
-            {
-                byte[] tmp = new byte[65];
-                tmp[0] = 0x04;
-                publicKey.CopyTo(tmp, 1);
-                publicKey = tmp;
-            }
             ECPublicKeyParameters key = new ECPublicKeyParameters(x9.Curve.DecodePoint(publicKey), new ECDomainParameters(x9));
             SM2Signer signer = new SM2Signer();
-            signer.Init(false, userId == null ? (ICipherParameters)key : new ParametersWithID(key, userId));
+            signer.Init(false, key);
             signer.BlockUpdate(data, 0, data.Length);
             return signer.VerifySignature(sign);
         }

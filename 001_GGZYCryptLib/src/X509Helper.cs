@@ -90,9 +90,7 @@ namespace GGZYCryptLib
 
         public static bool IsSm2(X509Certificate cert)
         {
-            AlgorithmIdentifier alg = cert.CertificateStructure.SubjectPublicKeyInfo.Algorithm;
-            return GMObjectIdentifiers.sm2p256v1.Equals(alg.Parameters) || GMObjectIdentifiers.sm2p256v1.Equals(alg.Algorithm)
-                || GMObjectIdentifiers.sm2sign_with_sm3.Equals(cert.CertificateStructure.SignatureAlgorithm.Algorithm);
+            return GMObjectIdentifiers.sm2p256v1.Equals(cert.CertificateStructure.SubjectPublicKeyInfo.Algorithm.Parameters);
         }
     }
 }

@@ -1,14 +1,13 @@
 // Stand-in for the local certificate service JalteNorService.exe, which JalteNor starts from its
 // own folder (MainForm.StartRun) and its diagnosis calls (UC_Yjjc): an HTTP listener on
 // 127.0.0.1:PORT answering GET /ggzy?sn=...&total=1&sort=0&part=..., where part is the Base64 of a
-// JSON request {"method": "...", <argument name>: <value>, ...}. The method is run on
-// GGZYCryptLib.CryptApi: GGZY_X by its own name, SOF_X as GGZY_X (SOF_GetVersion is
-// GGZY_GetVersion); arguments are matched to the method's parameters by name. The answer is
-// {"ErrorCode": 0 or non-zero, "ErrorMsg": CryptApi's last error, "Result": the method's return}.
+// JSON request {"method": "SOF_X"}. The method, which takes no arguments, is run on
+// GGZYCryptLib.CryptApi as GGZY_X (SOF_GetVersion, the one the diagnosis calls, is
+// GGZY_GetVersion). The answer is {"ErrorCode": 0 or non-zero, "ErrorMsg":
+// CryptApi's last error, "Result": the method's return}.
 // A request comes in one part (total=1, as the diagnosis sends it).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
@@ -78,15 +77,7 @@ namespace GGZYServer
 
         private void Handle(HttpListenerContext context)
         {
-            Dictionary<string, object> ret;
-            if (context.Request.Url.AbsolutePath.TrimEnd('/') == "/ggzy")
-            {
-                ret = Call(context.Request.QueryString["part"]);
-            }
-            else
-            {
-                ret = Answer(404, "接口不存在", null);
-            }
+            Dictionary<string, object> ret = Call(context.Request.QueryString["part"]);
             byte[] body = Encoding.UTF8.GetBytes(serializer.Serialize(ret));
             context.Response.ContentType = "application/json; charset=utf-8";
             context.Response.ContentLength64 = body.Length;
@@ -101,47 +92,19 @@ namespace GGZYServer
         {
             try
             {
-                // A '+' of the Base64 text arrives as a space when the query is not escaped.
-                string json = Encoding.UTF8.GetString(Convert.FromBase64String(part.Replace(' ', '+')));
-                Dictionary<string, object> request = serializer.Deserialize<Dictionary<string, object>>(json);
-                object methodValue;
-                string method = request.TryGetValue("method", out methodValue) ? methodValue as string : null;
-                if (string.IsNullOrEmpty(method))
-                {
-                    return Answer(400, "缺少method", null);
-                }
-                if (method.StartsWith("SOF_"))
-                {
-                    method = "GGZY_" + method.Substring(4);
-                }
-                MethodInfo info = typeof(CryptApi).GetMethod(method, BindingFlags.Public | BindingFlags.Instance);
-                if (info == null)
-                {
-                    return Answer(404, "不支持的方法：" + method, null);
-                }
-                ParameterInfo[] parameters = info.GetParameters();
-                object[] args = new object[parameters.Length];
-                for (int i = 0; i < parameters.Length; i++)
-                {
-                    string key = request.Keys.FirstOrDefault(k => string.Equals(k, parameters[i].Name, StringComparison.OrdinalIgnoreCase));
-                    if (key == null)
-                    {
-                        return Answer(400, "缺少参数：" + parameters[i].Name, null);
-                    }
-                    args[i] = serializer.ConvertToType(request[key], parameters[i].ParameterType);
-                }
-                object result;
+                string json = Encoding.UTF8.GetString(Convert.FromBase64String(part));
+                string method = (string)serializer.Deserialize<Dictionary<string, object>>(json)["method"];
+                MethodInfo info = typeof(CryptApi).GetMethod("GGZY_" + method.Substring("SOF_".Length));
                 lock (cryptApi)
                 {
-                    result = info.Invoke(cryptApi, args);
+                    object result = info.Invoke(cryptApi, null);
                     string lastError = cryptApi.GGZY_GetLastError();
                     return Answer(string.IsNullOrEmpty(lastError) ? 0 : 1, lastError, result);
                 }
             }
             catch (Exception ex)
             {
-                Exception inner = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                return Answer(500, inner.Message, null);
+                return Answer(500, ex.Message, null);
             }
         }
 

@@ -44,12 +44,12 @@ namespace Stubs.Server
 
     public class CenterSettings
     {
-        public int port { get; set; } = 8091;
-        public List<AppSecret> apps { get; set; } = new List<AppSecret>();
+        public int port { get; set; }
+        public List<AppSecret> apps { get; set; }
         /// <summary>Where posted records are kept between runs, relative to the data folder; empty keeps them in memory only.</summary>
         public string stateFile { get; set; }
-        public int ztkTokenMinutes { get; set; } = 120;
-        public int qrSessionMinutes { get; set; } = 10;
+        public int ztkTokenMinutes { get; set; }
+        public int qrSessionMinutes { get; set; }
     }
 
     public class AppSecret
@@ -60,20 +60,20 @@ namespace Stubs.Server
 
     public class CenterServer
     {
-        // Paths (after /dev-api or /prod-api) that unsigned callers use: the old version query of
-        // HttpWebHelper, and what a tester calls on behalf of the phone or to read the SMS sent.
+        // Paths (after /dev-api or /prod-api) that unsigned callers use: what a tester calls on behalf
+        // of the phone or to read the SMS sent.
         static readonly HashSet<string> UnsignedPaths = new HashSet<string>
         {
-            "/system/version/zs/list", "/app/qrcode/answer", "/app/qrcode/list", "/hlht/msg/list"
+            "/app/qrcode/answer", "/app/qrcode/list", "/hlht/msg/list"
         };
 
         HttpListener listener;
         readonly CenterStore store;
         readonly ZtkService ztk;
 
+        readonly string filesDir;
+
         public CenterSettings Settings { get; }
-        public string DataDir { get; }
-        public string FilesDir { get; }
         public TextWriter Log { get; set; }
         public string BaseUrl => "http://127.0.0.1:" + Settings.port;
         public string FileUrl => BaseUrl + "/files";
@@ -81,18 +81,17 @@ namespace Stubs.Server
         /// <param name="dataDir">the folder with settings.json and the data files; files/ is its sibling</param>
         /// <param name="port">0 takes the port from settings.json</param>
         /// <param name="keepState">false keeps posted records in memory only, whatever settings.json says</param>
-        public CenterServer(string dataDir, int port = 0, bool keepState = true)
+        public CenterServer(string dataDir, int port, bool keepState)
         {
-            DataDir = Path.GetFullPath(dataDir);
-            FilesDir = Path.Combine(Path.GetDirectoryName(DataDir), "files");
-            string settingsPath = Path.Combine(DataDir, "settings.json");
-            Settings = File.Exists(settingsPath) ? JsonConvert.DeserializeObject<CenterSettings>(File.ReadAllText(settingsPath)) : new CenterSettings();
+            dataDir = Path.GetFullPath(dataDir);
+            filesDir = Path.Combine(Path.GetDirectoryName(dataDir), "files");
+            Settings = JsonConvert.DeserializeObject<CenterSettings>(File.ReadAllText(Path.Combine(dataDir, "settings.json")));
             if (port > 0)
             {
                 Settings.port = port;
             }
-            string statePath = keepState && !string.IsNullOrEmpty(Settings.stateFile) ? Path.Combine(DataDir, Settings.stateFile) : null;
-            store = new CenterStore(DataDir, statePath, () => FileUrl, () => BaseUrl, Settings.qrSessionMinutes);
+            string statePath = keepState && !string.IsNullOrEmpty(Settings.stateFile) ? Path.Combine(dataDir, Settings.stateFile) : null;
+            store = new CenterStore(dataDir, statePath, () => FileUrl, () => BaseUrl, Settings.qrSessionMinutes);
             ztk = new ZtkService(store, Settings.ztkTokenMinutes);
         }
 
@@ -155,7 +154,7 @@ namespace Stubs.Server
                 string body = Encoding.UTF8.GetString(bodyBytes);
                 if (path.StartsWith("/client/v1/"))
                 {
-                    reply = ztk.Handle(method, path.Substring("/client/v1".Length), body, req.Headers["Authorization"]);
+                    reply = ztk.Handle(path.Substring("/client/v1".Length), body, req.Headers["Authorization"]);
                 }
                 else
                 {
@@ -229,11 +228,7 @@ namespace Stubs.Server
             JObject json = null;
             if (method == "POST" || method == "PUT")
             {
-                json = CenterStore.Parse(body) as JObject;
-                if (json == null)
-                {
-                    return Reply.Code(400, "请求体不是JSON对象");
-                }
+                json = (JObject)CenterStore.Parse(body);
             }
             string key = method + " " + route;
             switch (key)
@@ -252,7 +247,6 @@ namespace Stubs.Server
                     return store.List("contacts.json");
                 case "GET /system/newplug/zs/list":
                     return store.Plugs();
-                case "GET /system/version/zs/list":
                 case "GET /system/version/zs/list/new":
                     return store.LatestVersion();
                 case "POST /hlht/msg/send":
@@ -260,17 +254,17 @@ namespace Stubs.Server
                 case "GET /hlht/msg/list":
                     return store.SmsList(Get(query, "tel"));
                 case "POST /hlht/jh/legalperson":
-                    return store.Find("units", json, f => f.ToUpperInvariant(), true);
+                    return store.Find("units", json, f => f.ToUpperInvariant());
                 case "POST /hlht/jh/center/user":
-                    return store.Find("persons", json, f => f == "tel" ? "phone" : f, false);
+                    return store.Find("persons", json, f => f == "tel" ? "phone" : f);
                 case "POST /hlht/jh/huiyuanuser":
-                    return store.Find("members", json, f => f, false);
+                    return store.Find("members", json, f => f);
                 case "POST /hlht/jh/huiyuanuser/insert":
                     return store.Insert("members", json);
                 case "PUT /hlht/jh/huiyuanuser/update":
                     return store.Update("members", json);
                 case "POST /hlht/jh/exca":
-                    return store.Find("caRecords", json, f => f, false);
+                    return store.Find("caRecords", json, f => f);
                 case "POST /hlht/jh/exca/insert":
                     return store.Insert("caRecords", json);
                 case "PUT /hlht/jh/exca/update":
@@ -303,7 +297,7 @@ namespace Stubs.Server
 
         void ServeFile(HttpListenerResponse res, string relative)
         {
-            string root = Path.GetFullPath(FilesDir) + Path.DirectorySeparatorChar;
+            string root = Path.GetFullPath(filesDir) + Path.DirectorySeparatorChar;
             string full = Path.GetFullPath(Path.Combine(root, relative.TrimStart('/')));
             if (!full.StartsWith(root) || !File.Exists(full))
             {

@@ -46,46 +46,23 @@ namespace Stubs.Server
             this.apiUrl = apiUrl;
             this.qrMinutes = qrMinutes;
             string source = statePath != null && File.Exists(statePath) ? statePath : Path.Combine(dataDir, "records.json");
-            records = File.Exists(source) ? (JObject)Parse(File.ReadAllText(source)) : new JObject();
-            foreach (string table in new[] { "units", "persons", "members", "caRecords", "seals", "messages" })
-            {
-                if (!(records[table] is JArray))
-                {
-                    records[table] = new JArray();
-                }
-            }
+            records = (JObject)Parse(File.ReadAllText(source));
         }
 
         /// <summary>JSON as written: dates stay strings.</summary>
         public static JToken Parse(string text)
         {
-            if (string.IsNullOrWhiteSpace(text))
-            {
-                return null;
-            }
-            try
-            {
-                return JsonConvert.DeserializeObject<JToken>(text, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
-            }
-            catch (JsonException)
-            {
-                return null;
-            }
+            return JsonConvert.DeserializeObject<JToken>(text, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
         }
 
         public JToken ReadData(string fileName)
         {
-            string path = Path.Combine(dataDir, fileName);
-            if (!File.Exists(path))
-            {
-                return null;
-            }
-            return Parse(File.ReadAllText(path).Replace("{FileUrl}", fileUrl()).Replace("{ApiUrl}", apiUrl()));
+            return Parse(File.ReadAllText(Path.Combine(dataDir, fileName)).Replace("{FileUrl}", fileUrl()).Replace("{ApiUrl}", apiUrl()));
         }
 
         JArray ReadList(string fileName)
         {
-            return ReadData(fileName) as JArray ?? new JArray();
+            return (JArray)ReadData(fileName);
         }
 
         static string Str(JToken token, string name)
@@ -110,11 +87,7 @@ namespace Stubs.Server
         {
             JArray ras = ReadList("regex.json");
             JArray plugs = ReadList("plugs.json");
-            DateTime since = DateTime.MinValue;
-            if (!string.IsNullOrEmpty(updateTime) && !DateTime.TryParse(updateTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out since))
-            {
-                return Reply.Code(400, "updateTime格式错误");
-            }
+            DateTime.TryParse(updateTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime since);
             JArray result = new JArray();
             foreach (JObject key in ReadList("keys.json").OfType<JObject>())
             {
@@ -175,13 +148,7 @@ namespace Stubs.Server
             {
                 return;
             }
-            string tmp = statePath + ".tmp";
-            File.WriteAllText(tmp, records.ToString(Formatting.Indented));
-            if (File.Exists(statePath))
-            {
-                File.Delete(statePath);
-            }
-            File.Move(tmp, statePath);
+            File.WriteAllText(statePath, records.ToString(Formatting.Indented));
         }
 
         /// <summary>The request's fields other than paging, with a value, as (field, value).</summary>
@@ -200,16 +167,14 @@ namespace Stubs.Server
 
         /// <summary>
         /// The records of table whose fields equal the request's (request field names mapped by
-        /// field), one page of them when page and page_size are given; withCount sets DATA_COUNT to
-        /// the number of matches.
+        /// field), one page of them when page and page_size are given.
         /// </summary>
-        public Reply Find(string table, JObject req, Func<string, string> field, bool withCount)
+        public Reply Find(string table, JObject req, Func<string, string> field)
         {
             lock (sync)
             {
                 List<KeyValuePair<string, string>> conditions = Conditions(req, field);
                 List<JToken> found = Table(table).Where(r => Matches(r, conditions)).ToList();
-                int total = found.Count;
                 if (int.TryParse(Str(req, "page_size"), out int size) && size > 0)
                 {
                     int page = int.TryParse(Str(req, "page"), out int p) && p > 0 ? p : 1;
@@ -219,15 +184,7 @@ namespace Stubs.Server
                 {
                     return Reply.Empty();
                 }
-                JArray result = new JArray(found.Select(r => r.DeepClone()));
-                if (withCount)
-                {
-                    foreach (JObject r in result.OfType<JObject>())
-                    {
-                        r["DATA_COUNT"] = total.ToString();
-                    }
-                }
-                return Reply.Ok(result);
+                return Reply.Ok(new JArray(found.Select(r => r.DeepClone())));
             }
         }
 
@@ -256,13 +213,8 @@ namespace Stubs.Server
         {
             lock (sync)
             {
-                JObject query = req["query"] as JObject;
-                JObject values = req["body"] as JObject;
-                if (query == null || values == null)
-                {
-                    return Reply.Code(400, "缺少query或body");
-                }
-                List<KeyValuePair<string, string>> conditions = Conditions(query, f => f);
+                JObject values = (JObject)req["body"];
+                List<KeyValuePair<string, string>> conditions = Conditions((JObject)req["query"], f => f);
                 if (conditions.Count == 0)
                 {
                     return Reply.Code(400, "更新条件为空");
@@ -379,32 +331,23 @@ namespace Stubs.Server
         #endregion
 
         #region SMS
-        /// <summary>Keeps the message for each number of DestinationAddresses (comma separated).</summary>
+        /// <summary>Keeps the message for the number DestinationAddresses.</summary>
         public Reply SendSms(JObject req)
         {
             lock (sync)
             {
-                string to = Str(req, "DestinationAddresses");
-                string text = Str(req, "Message");
-                if (string.IsNullOrWhiteSpace(to) || string.IsNullOrEmpty(text))
-                {
-                    return Reply.Code(400, "手机号或短信内容为空");
-                }
-                foreach (string tel in to.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
-                {
-                    Table("messages").Add(new JObject { ["tel"] = tel.Trim(), ["message"] = text, ["time"] = DateTime.Now.ToString(TimeFormat) });
-                }
+                Table("messages").Add(new JObject { ["tel"] = Str(req, "DestinationAddresses"), ["message"] = Str(req, "Message"), ["time"] = DateTime.Now.ToString(TimeFormat) });
                 Save();
                 return Reply.Ok(null, "发送成功");
             }
         }
 
-        /// <summary>For a tester: the messages sent to tel, newest first (all numbers when tel is empty).</summary>
+        /// <summary>For a tester: the messages sent to tel, newest first.</summary>
         public Reply SmsList(string tel)
         {
             lock (sync)
             {
-                List<JToken> list = Table("messages").Where(m => string.IsNullOrEmpty(tel) || Str(m, "tel") == tel).Reverse().Select(m => m.DeepClone()).ToList();
+                List<JToken> list = Table("messages").Where(m => Str(m, "tel") == tel).Reverse().Select(m => m.DeepClone()).ToList();
                 return list.Count > 0 ? Reply.Ok(list) : Reply.Empty();
             }
         }
@@ -416,12 +359,7 @@ namespace Stubs.Server
         {
             lock (sync)
             {
-                string type = Str(req, "type");
-                if (string.IsNullOrEmpty(type))
-                {
-                    return Reply.Code(400, "type不能为空");
-                }
-                QrSession s = new QrSession { uuid = Guid.NewGuid().ToString(), type = type, data = Str(req, "data") ?? "", created = DateTime.Now };
+                QrSession s = new QrSession { uuid = Guid.NewGuid().ToString(), type = Str(req, "type"), data = Str(req, "data") ?? "", created = DateTime.Now };
                 sessions[s.uuid] = s;
                 return Reply.Ok(new JObject { ["uuid"] = s.uuid, ["type"] = s.type, ["data"] = s.data });
             }
@@ -478,10 +416,6 @@ namespace Stubs.Server
                     return refusal;
                 }
                 string type = Str(req, "type");
-                if (type != "11" && type != "12" && type != "13")
-                {
-                    return Reply.Code(400, "不支持的type");
-                }
                 s.updates.Add(new JObject { ["type"] = type, ["data"] = Str(req, "data") ?? "", ["time"] = DateTime.Now.ToString(TimeFormat) });
                 s.answer = null;
                 s.ended = type == "13";
@@ -499,18 +433,7 @@ namespace Stubs.Server
                 {
                     return refusal;
                 }
-                if (string.IsNullOrEmpty(Str(req, "type")))
-                {
-                    return Reply.Code(400, "type不能为空");
-                }
-                s.answer = new JObject
-                {
-                    ["uuid"] = s.uuid,
-                    ["type"] = Str(req, "type"),
-                    ["code"] = Str(req, "code") ?? "200",
-                    ["msg"] = Str(req, "msg") ?? "",
-                    ["data"] = req["data"] == null || req["data"].Type == JTokenType.Null ? "" : req["data"].Type == JTokenType.String ? req["data"].ToString() : req["data"].ToString(Formatting.None)
-                };
+                s.answer = req;
                 return Reply.Ok(null);
             }
         }

@@ -3,7 +3,7 @@
 // mutual-recognition records, SMS, seals, the subject database (ZTK), the mobile-certificate QR
 // sessions and the files to download. JalteNor's app.config points ApiUrl, FileUrl and ZTKUrl here.
 //
-// Start: mono CenterServer.exe [--port N] [--data DIR]   (port also settable in data/settings.json)
+// Start: mono CenterServer.exe   (port in data/settings.json)
 using System;
 using System.IO;
 using System.Threading;
@@ -12,40 +12,14 @@ namespace Stubs.Server
 {
     public static class Program
     {
-        public static int Main(string[] args)
+        public static void Main()
         {
-            string dataDir = null;
-            int port = 0;
-            for (int i = 0; i < args.Length; i++)
-            {
-                if (args[i] == "--port" && i + 1 < args.Length)
-                {
-                    port = int.Parse(args[++i]);
-                }
-                else if (args[i] == "--data" && i + 1 < args.Length)
-                {
-                    dataDir = args[++i];
-                }
-                else if (int.TryParse(args[i], out int p))
-                {
-                    port = p;
-                }
-                else
-                {
-                    Console.Error.WriteLine("usage: CenterServer.exe [--port N] [--data DIR]");
-                    return 2;
-                }
-            }
-            if (dataDir == null)
-            {
-                dataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
-            }
-            CenterServer server = new CenterServer(dataDir, port);
+            string dataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+            CenterServer server = new CenterServer(dataDir, 0, true);
             server.Log = Console.Out;
             server.Start();
-            Console.WriteLine("CenterServer listening on " + server.BaseUrl + "/ (files under " + server.FileUrl + "/, data in " + Path.GetFullPath(dataDir) + ")");
+            Console.WriteLine("CenterServer listening on " + server.BaseUrl + "/ (files under " + server.FileUrl + "/, data in " + dataDir + ")");
             Thread.Sleep(Timeout.Infinite);
-            return 0;
         }
     }
 }

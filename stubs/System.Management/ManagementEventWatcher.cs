@@ -1,10 +1,9 @@
 // Stand-in for WMI event notification (System.Management.ManagementEventWatcher, WqlEventQuery,
 // EventArrivedEventArgs): a background thread reads the devices file (see DevicesFile.cs) at the
 // query's WITHIN interval and raises __InstanceCreationEvent / __InstanceDeletionEvent for each device
-// that appeared in / left the file, with a TargetInstance of the class the condition names
-// ("TargetInstance isa 'Win32_USBControllerDevice'" or 'Win32_PnPEntity').
+// that appeared in / left the file, with a Win32_USBControllerDevice as TargetInstance (the class
+// that JalteNor's query "TargetInstance isa 'Win32_USBControllerDevice'" names).
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace System.Management
@@ -15,12 +14,10 @@ namespace System.Management
         {
             EventClassName = eventClassName;
             WithinInterval = withinInterval;
-            Condition = condition;
         }
 
         public string EventClassName { get; }
         public TimeSpan WithinInterval { get; }
-        public string Condition { get; }
     }
 
     public delegate void EventArrivedEventHandler(object sender, EventArrivedEventArgs e);
@@ -35,7 +32,7 @@ namespace System.Management
         public ManagementBaseObject NewEvent { get; }
     }
 
-    public class ManagementEventWatcher : IDisposable
+    public class ManagementEventWatcher
     {
         private readonly WqlEventQuery query;
         private Thread thread;
@@ -50,39 +47,22 @@ namespace System.Management
 
         public void Start()
         {
-            if (thread != null)
-                return;
             stopping = new ManualResetEvent(false);
             thread = new Thread(Watch) { IsBackground = true, Name = "ManagementEventWatcher" };
-            thread.Start(stopping);
+            thread.Start();
         }
 
         public void Stop()
         {
-            if (thread == null)
-                return;
             stopping.Set();
-            if (thread != Thread.CurrentThread)
-                thread.Join();
-            thread = null;
+            thread.Join();
         }
 
-        public void Dispose()
+        private void Watch()
         {
-            Stop();
-        }
-
-        private void Watch(object state)
-        {
-            var stop = (ManualResetEvent)state;
-            TimeSpan interval = query.WithinInterval > TimeSpan.Zero ? query.WithinInterval : TimeSpan.FromSeconds(1);
-            bool creation = string.Equals(query.EventClassName, "__InstanceCreationEvent", StringComparison.OrdinalIgnoreCase);
-            bool deletion = string.Equals(query.EventClassName, "__InstanceDeletionEvent", StringComparison.OrdinalIgnoreCase);
-            Match isa = Regex.Match(query.Condition ?? "", @"isa\s+'(\w+)'", RegexOptions.IgnoreCase);
-            string targetClass = isa.Success ? isa.Groups[1].Value : "Win32_USBControllerDevice";
-
+            bool creation = query.EventClassName == "__InstanceCreationEvent";
             List<string> before = DevicesFile.ReadDeviceIds();
-            while (!stop.WaitOne(interval))
+            while (!stopping.WaitOne(query.WithinInterval))
             {
                 List<string> now;
                 try
@@ -93,16 +73,8 @@ namespace System.Management
                 {
                     continue; // the file is being written; read it again next time
                 }
-                if (creation)
-                {
-                    foreach (string id in Except(now, before))
-                        Raise("__InstanceCreationEvent", targetClass, id);
-                }
-                if (deletion)
-                {
-                    foreach (string id in Except(before, now))
-                        Raise("__InstanceDeletionEvent", targetClass, id);
-                }
+                foreach (string id in creation ? Except(now, before) : Except(before, now))
+                    Raise(id);
                 before = now;
             }
         }
@@ -119,37 +91,25 @@ namespace System.Management
             return result;
         }
 
-        private void Raise(string eventClass, string targetClass, string pnpDeviceId)
+        private void Raise(string pnpDeviceId)
         {
-            ManagementBaseObject target;
-            if (string.Equals(targetClass, "Win32_PnPEntity", StringComparison.OrdinalIgnoreCase))
+            string machine = Environment.MachineName;
+            var target = new ManagementBaseObject("Win32_USBControllerDevice", new Dictionary<string, object>
             {
-                target = ManagementBaseObject.PnPEntity(pnpDeviceId);
-            }
-            else
-            {
-                string machine = Environment.MachineName;
-                target = new ManagementBaseObject("Win32_USBControllerDevice", new Dictionary<string, object>
-                {
-                    { "Antecedent", $@"\\{machine}\root\cimv2:Win32_USBController.DeviceID=""PCI\\SOFTUSB\\0""" },
-                    { "Dependent", $@"\\{machine}\root\cimv2:Win32_PnPEntity.DeviceID=""{pnpDeviceId.Replace(@"\", @"\\")}""" },
-                });
-            }
-            var newEvent = new ManagementBaseObject(eventClass, new Dictionary<string, object>
+                { "Antecedent", $@"\\{machine}\root\cimv2:Win32_USBController.DeviceID=""PCI\\SOFTUSB\\0""" },
+                { "Dependent", $@"\\{machine}\root\cimv2:Win32_PnPEntity.DeviceID=""{pnpDeviceId.Replace(@"\", @"\\")}""" },
+            });
+            var newEvent = new ManagementBaseObject(query.EventClassName, new Dictionary<string, object>
             {
                 { "TargetInstance", target },
             });
-            var args = new EventArrivedEventArgs(newEvent);
-            foreach (Delegate handler in EventArrived?.GetInvocationList() ?? new Delegate[0])
+            try
             {
-                try
-                {
-                    ((EventArrivedEventHandler)handler)(this, args);
-                }
-                catch (Exception)
-                {
-                    // as WMI does, a handler's exception is dropped and the watcher goes on
-                }
+                EventArrived?.Invoke(this, new EventArrivedEventArgs(newEvent));
+            }
+            catch (Exception)
+            {
+                // as WMI does, a handler's exception is dropped and the watcher goes on
             }
         }
     }

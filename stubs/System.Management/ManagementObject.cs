@@ -26,15 +26,7 @@ namespace System.Management
 
         public ManagementPath ClassPath { get; }
 
-        public object this[string propertyName]
-        {
-            get
-            {
-                if (!properties.TryGetValue(propertyName, out object value))
-                    throw new ManagementException("Not found: " + propertyName);
-                return value;
-            }
-        }
+        public object this[string propertyName] => properties[propertyName];
 
         /// <summary>A Win32_PnPEntity for a plugged device.</summary>
         internal static ManagementObject PnPEntity(string pnpDeviceId)
@@ -51,13 +43,6 @@ namespace System.Management
     {
         internal ManagementObject(string className, Dictionary<string, object> properties)
             : base(className, properties)
-        {
-        }
-    }
-
-    public class ManagementException : Exception
-    {
-        public ManagementException(string message) : base(message)
         {
         }
     }

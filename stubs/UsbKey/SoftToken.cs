@@ -11,8 +11,6 @@ using System.IO;
 using System.Linq;
 using System.Web.Script.Serialization;
 using Org.BouncyCastle.Crypto;
-using Org.BouncyCastle.Crypto.Encodings;
-using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Crypto.Signers;
 using Org.BouncyCastle.Pkcs;
@@ -127,22 +125,13 @@ namespace GGZYCryptLib
         }
 
         /// <summary>
-        /// Decrypts with the private key of cert (RSA PKCS#1 v1.5 or SM2 C1C3C2).
+        /// Decrypts with the private key of the encryption certificate cert (RSA PKCS#1 v1.5 or SM2 C1C3C2).
         /// </summary>
         public byte[] Decrypt(X509Certificate cert, byte[] data)
         {
-            AsymmetricKeyParameter key = cert.Equals(EncCert) ? encKey : cert.Equals(SignCert) ? signKey : null;
-            if (key == null)
+            if (!cert.Equals(EncCert))
                 throw new Exception("UKey中没有该证书的私钥");
-            if (key is ECPrivateKeyParameters)
-            {
-                SM2Engine engine = new SM2Engine(SM2Engine.Mode.C1C3C2);
-                engine.Init(false, key);
-                return engine.ProcessBlock(data, 0, data.Length);
-            }
-            Pkcs1Encoding rsa = new Pkcs1Encoding(new RsaEngine());
-            rsa.Init(false, key);
-            return rsa.ProcessBlock(data, 0, data.Length);
+            return CryptoHelper.RsaOrSm2(false, encKey, data);
         }
     }
 }

@@ -13,19 +13,10 @@ namespace JalteNor.Utilities
         /// </summary>
         /// <param name="codeName">编码名称，如utf-8</param>
         /// <param name="source">原文</param>
-        /// <returns>Base64字符串，失败返回空串</returns>
+        /// <returns>Base64字符串</returns>
         public static string EncodeBase64(string codeName, string source)
         {
-            try
-            {
-                byte[] bytes = Encoding.GetEncoding(codeName).GetBytes(source);
-                return Convert.ToBase64String(bytes);
-            }
-            catch (Exception ex)
-            {
-                LogHelper.WriteLog("EncodeBase64：" + ex.Message, ex);
-                return "";
-            }
+            return Convert.ToBase64String(Encoding.GetEncoding(codeName).GetBytes(source));
         }
     }
 }

@@ -100,49 +100,16 @@ namespace JalteNor.Utilities
         /// <param name="param">参数</param>
         /// <param name="reqMethod">POST/GET</param>
         /// <param name="token">Bearer令牌，为空时不发送</param>
-        /// <returns>返回内容；服务器返回错误状态时为其返回内容，无法访问时为空串</returns>
-        public static string GetZTKReqData(string url, string param, string reqMethod = "POST", string token = "")
+        /// <returns>返回内容，请求失败时为空串</returns>
+        public static string GetZTKReqData(string url, string param, string reqMethod, string token)
         {
-            string data = "";
-            try
+            Stream responseStream = GetReqStream(url, param, reqMethod, token);
+            if (responseStream == null)
+                return "";
+            using (StreamReader sr = new StreamReader(responseStream, Encoding.UTF8))
             {
-                HttpWebRequest reqst = WebRequest.Create(url) as HttpWebRequest;
-                reqst.Method = reqMethod; reqst.ContentType = "application/json";
-                if (!string.IsNullOrEmpty(token))
-                {
-                    reqst.Headers.Add("Authorization", "Bearer " + token);
-                }
-                if (!string.IsNullOrEmpty(param))
-                {
-                    byte[] postData = Encoding.UTF8.GetBytes(param);
-                    using (Stream reqStream = reqst.GetRequestStream())
-                    {
-                        reqStream.Write(postData, 0, postData.Length);
-                    }
-                }
-                WebResponse response;
-                try
-                {
-                    response = reqst.GetResponse();
-                }
-                catch (WebException wex) when (wex.Response != null)
-                {
-                    // The subject database answers errors with a JSON body (e.g. a token
-                    // "message"), which the caller reads.
-                    response = wex.Response;
-                }
-                using (StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-                {
-                    data = sr.ReadToEnd();
-                }
-                response.Close();
+                return sr.ReadToEnd();
             }
-            catch (Exception ex)
-            {
-                data = "";
-                LogHelper.WriteLog(ex.Message, ex);
-            }
-            return data;
         }
 
         /// <summary>

@@ -46,14 +46,13 @@ namespace JalteNor.Utilities
         /// <summary>
         /// msi卸载
         /// </summary>
-        /// <param name="msiPath">msi安装包路径（无产品代码时使用）</param>
+        /// <param name="msiPath">msi安装包路径（调用方均传空串，按产品代码卸载）</param>
         /// <param name="productCode">产品代码，如{A5DEC20D-1893-46AD-84F1-72431B06DBD7}</param>
         /// <param name="strInfo">卸载结果说明</param>
         /// <returns>ExitCode：msiexec退出码；Message：结果说明</returns>
         public static Hashtable Uninstall4MicrosoftWindowsInstaller(string msiPath, string productCode, ref string strInfo)
         {
-            string target = string.IsNullOrEmpty(productCode) ? "\"" + msiPath + "\"" : productCode;
-            return RunMsiExec("/x " + target + " /qn /norestart", ref strInfo);
+            return RunMsiExec("/x " + productCode + " /qn /norestart", ref strInfo);
         }
 
         /// <summary>

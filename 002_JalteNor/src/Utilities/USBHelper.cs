@@ -82,19 +82,8 @@ namespace JalteNor.Utilities
         /// </summary>
         public static InfoKeyModel GetKeyEntity(string jsonPath)
         {
-            if (!File.Exists(jsonPath))
-                return null;
-            List<InfoKeyModel> lisKey = new JavaScriptSerializer().Deserialize<List<InfoKeyModel>>(File.ReadAllText(jsonPath));
-            var devices = GetAllUsbDevices();
-            if (lisKey == null || devices.code != "200")
-                return null;
-            foreach (var device in devices.data)
-            {
-                var key = lisKey.Find(p => string.Equals(p.vid, device.vid, StringComparison.OrdinalIgnoreCase) && string.Equals(p.pid, device.pid, StringComparison.OrdinalIgnoreCase));
-                if (key != null)
-                    return key;
-            }
-            return null;
+            List<InfoKeyModel> keys = GetPluggedKeys(jsonPath);
+            return keys.Count > 0 ? keys[0] : null;
         }
 
         /// <summary>
@@ -102,19 +91,28 @@ namespace JalteNor.Utilities
         /// </summary>
         public static int GetKeyNum(string jsonPath)
         {
+            return GetPluggedKeys(jsonPath).Count;
+        }
+
+        /// <summary>
+        /// 已插入的USB设备中属于 jsonPath 所列UKey类型者（按设备顺序）的UKey类型
+        /// </summary>
+        private static List<InfoKeyModel> GetPluggedKeys(string jsonPath)
+        {
+            List<InfoKeyModel> result = new List<InfoKeyModel>();
             if (!File.Exists(jsonPath))
-                return 0;
+                return result;
             List<InfoKeyModel> lisKey = new JavaScriptSerializer().Deserialize<List<InfoKeyModel>>(File.ReadAllText(jsonPath));
             var devices = GetAllUsbDevices();
             if (lisKey == null || devices.code != "200")
-                return 0;
-            int num = 0;
+                return result;
             foreach (var device in devices.data)
             {
-                if (lisKey.Exists(p => string.Equals(p.vid, device.vid, StringComparison.OrdinalIgnoreCase) && string.Equals(p.pid, device.pid, StringComparison.OrdinalIgnoreCase)))
-                    num++;
+                var key = lisKey.Find(p => string.Equals(p.vid, device.vid, StringComparison.OrdinalIgnoreCase) && string.Equals(p.pid, device.pid, StringComparison.OrdinalIgnoreCase));
+                if (key != null)
+                    result.Add(key);
             }
-            return num;
+            return result;
         }
 
         public static USBControllerDevice[] WhoUSBControllerDevice(EventArrivedEventArgs e)

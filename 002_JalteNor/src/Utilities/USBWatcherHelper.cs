@@ -17,32 +17,25 @@ namespace JalteNor.Utilities
         /// <param name="usbInsertHandler">USB插入事件处理</param>
         /// <param name="usbRemoveHandler">USB拔出事件处理</param>
         /// <param name="withinInterval">检测间隔</param>
-        /// <returns></returns>
-        public bool AddUSBEventWatcher(EventArrivedEventHandler usbInsertHandler, EventArrivedEventHandler usbRemoveHandler, TimeSpan withinInterval)
+        public void AddUSBEventWatcher(EventArrivedEventHandler usbInsertHandler, EventArrivedEventHandler usbRemoveHandler, TimeSpan withinInterval)
         {
             try
             {
-                if (usbInsertHandler != null)
-                {
-                    WqlEventQuery insertQuery = new WqlEventQuery("__InstanceCreationEvent", withinInterval, "TargetInstance isa 'Win32_USBControllerDevice'");
-                    insertWatcher = new ManagementEventWatcher(insertQuery);
-                    insertWatcher.EventArrived += usbInsertHandler;
-                    insertWatcher.Start();
-                }
-                if (usbRemoveHandler != null)
-                {
-                    WqlEventQuery removeQuery = new WqlEventQuery("__InstanceDeletionEvent", withinInterval, "TargetInstance isa 'Win32_USBControllerDevice'");
-                    removeWatcher = new ManagementEventWatcher(removeQuery);
-                    removeWatcher.EventArrived += usbRemoveHandler;
-                    removeWatcher.Start();
-                }
-                return true;
+                insertWatcher = Watch("__InstanceCreationEvent", usbInsertHandler, withinInterval);
+                removeWatcher = Watch("__InstanceDeletionEvent", usbRemoveHandler, withinInterval);
             }
             catch (Exception ex)
             {
                 LogHelper.WriteLog("AddUSBEventWatcher：" + ex.Message, ex);
-                return false;
             }
+        }
+
+        private static ManagementEventWatcher Watch(string eventClass, EventArrivedEventHandler handler, TimeSpan withinInterval)
+        {
+            ManagementEventWatcher watcher = new ManagementEventWatcher(new WqlEventQuery(eventClass, withinInterval, "TargetInstance isa 'Win32_USBControllerDevice'"));
+            watcher.EventArrived += handler;
+            watcher.Start();
+            return watcher;
         }
     }
 }
