@@ -20,6 +20,8 @@ if [ -z "$JALTENOR_DEVICES" ]; then
 	esac
 fi
 cp "$ROOT"/stubs/UsbKey/SoftTokenSKF_RSA.dll "$ROOT"/stubs/UsbKey/SoftTokenSKF_SM2.dll "$ROOT"/stubs/UsbKey/GGZYApp.dll /
+# Internet Explorer's trusted-site and zone keys, which every Windows has and Mono's registry lacks until written
+csharp -e 'foreach (string k in new[] { @"ZoneMap\Domains", @"ZoneMap\RANGES", @"Zones\2" }) Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\" + k).Close();'
 
 if ! curl -s -o /dev/null http://127.0.0.1:8091/; then
 	mono "$ROOT/stubs/Server/bin/Debug/net48/CenterServer.exe" > "$OUT/CenterServer.log" 2>&1 &

@@ -75,6 +75,18 @@ namespace JalteNor.Tests
                     key.SetValue((string)nameValues[i], nameValues[i + 1]);
         }
 
+        /// <summary>Removes a registry key for the test (one that was there, e.g. from stubs/plugins.sh, is written back afterwards).</summary>
+        private void Absent(RegistryKey root, string path)
+        {
+            using (RegistryKey key = root.OpenSubKey(path))
+                if (key != null)
+                {
+                    Dictionary<string, object> values = key.GetValueNames().ToDictionary(n => n, n => key.GetValue(n));
+                    undo.Add(() => { using (RegistryKey back = root.CreateSubKey(path)) foreach (var v in values) back.SetValue(v.Key, v.Value); });
+                }
+            root.DeleteSubKeyTree(path, false);
+        }
+
         private void Installed(string product)
         {
             Reg(Registry.LocalMachine, Uninstall + product, "DisplayVersion", "1.0.0", "InstallLocation", dir + "/");
@@ -160,7 +172,7 @@ namespace JalteNor.Tests
             Installed("{C4A16E3A-4999-4828-8052-D4B87251917D}");
             Reg(Registry.ClassesRoot, @"WOW6432Node\CLSID\{D307DD68-2D7E-4EDE-943D-7A59C839740C}\InprocServer32", "", dir + "/CAControl.ocx");
             // component 2.5 is missing: repair downloads its installer
-            Registry.LocalMachine.DeleteSubKeyTree(Uninstall + "{D150BEB1-9A02-4988-ACAE-5E16F535EC57}_is1", false);
+            Absent(Registry.LocalMachine, Uninstall + "{D150BEB1-9A02-4988-ACAE-5E16F535EC57}_is1");
             string installer = Application.StartupPath + "/chajian/4(1.0.0).exe";
             File.Delete(installer);
             Reg(Registry.CurrentUser, Ie + @"ZoneMap\Domains");
@@ -215,6 +227,8 @@ namespace JalteNor.Tests
             Installed("eSignClient");
             Reg(Registry.LocalMachine, @"SOFTWARE\Microsoft\NET Framework Setup\NDP\v3.5", "Install", 1);
             Installed("iSignature 8.0");
+            // the VC2013 runtime is missing
+            Absent(Registry.LocalMachine, @"SOFTWARE\Classes\Installer\Dependencies\Microsoft.VS.VC_RuntimeAdditionalVSU_x86,v12");
             string installer = Application.StartupPath + "/chajian/8(1.0.0).exe";
             File.Delete(installer);
 
