@@ -70,6 +70,11 @@ namespace JalteNor.Tests
         {
             if (root.OpenSubKey(path) == null)
                 undo.Add(() => root.DeleteSubKeyTree(path, false));
+            Write(root, path, nameValues);
+        }
+
+        private static void Write(RegistryKey root, string path, object[] nameValues)
+        {
             using (RegistryKey key = root.CreateSubKey(path))
                 for (int i = 0; i < nameValues.Length; i += 2)
                     key.SetValue((string)nameValues[i], nameValues[i + 1]);
@@ -81,8 +86,8 @@ namespace JalteNor.Tests
             using (RegistryKey key = root.OpenSubKey(path))
                 if (key != null)
                 {
-                    Dictionary<string, object> values = key.GetValueNames().ToDictionary(n => n, n => key.GetValue(n));
-                    undo.Add(() => { using (RegistryKey back = root.CreateSubKey(path)) foreach (var v in values) back.SetValue(v.Key, v.Value); });
+                    object[] nameValues = key.GetValueNames().SelectMany(n => new[] { n, key.GetValue(n) }).ToArray();
+                    undo.Add(() => Write(root, path, nameValues));
                 }
             root.DeleteSubKeyTree(path, false);
         }
