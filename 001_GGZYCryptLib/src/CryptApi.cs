@@ -194,6 +194,11 @@ namespace GGZYCryptLib
                     userType = 2;
                 }                   
                 CertificateX tmpCert = collectionX.lisCertificateX.Where(p => p.KeyUsage == userType).FirstOrDefault();
+                if (tmpCert == null)
+                {
+                    errMsg = type == 1 ? "未获取到加密证书!" : "未获取到签名证书!";
+                    return result;
+                }
                 
                 cAEntity = null;
                 foreach (var itemRaModel in keyEntity.raList)
@@ -940,7 +945,7 @@ namespace GGZYCryptLib
             string result = "";
             try
             {
-                string esyKey = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
+                string esyKey = SM4KeyUtils.SM4KeyGenerator();
 
                 if (string.IsNullOrEmpty(esyKey) ||  string.IsNullOrEmpty(sCert))
                 {
@@ -1059,7 +1064,7 @@ namespace GGZYCryptLib
                         return result;
                     }
 
-                    string esyKey = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
+                    string esyKey = SM4KeyUtils.SM4KeyGenerator();
                     string esyKeyB64 = Base64Utility.EncodeBase64("utf-8", esyKey);
                     CertificateX tmpCertEntity = X509Helper.GetCertInfo(sCert);
                     if (tmpCertEntity != null)
@@ -1860,7 +1865,7 @@ namespace GGZYCryptLib
                 int head = 827606834;
                 byte[] head1 = BitConverter.GetBytes(head);
 
-                string esyKey = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
+                string esyKey = SM4KeyUtils.SM4KeyGenerator();
                 byte[] esyKeyByte = Encoding.Default.GetBytes(esyKey);
                 esyKey = Base64Utility.EncodeBase64("utf-8", esyKey);
                 string esyKeyPkcs7 = CryptoHelper.EncStr(esyKey, sCert);

@@ -130,6 +130,10 @@ namespace JalteNor.Tests
             Assert.True(api.GGZY_EncryptFile2(src, src + ".enc2"));
             Assert.True(api.GGZY_DecryptFile2(src + ".enc2", src + ".dec2"), api.GGZY_GetLastError());
             Assert.Equal(File.ReadAllBytes(src), File.ReadAllBytes(src + ".dec2"));
+            // its SM4 key, enveloped after the head and length, is random text, not hex from an identifier
+            byte[] enc2 = File.ReadAllBytes(src + ".enc2");
+            string fileKey = api.GGZY_DecryptData(Convert.ToBase64String(enc2, 8, BitConverter.ToInt32(enc2, 4)));
+            Assert.DoesNotMatch("^[0-9a-f]{16}$", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(fileKey)));
         }
 
         [Fact]
@@ -151,6 +155,7 @@ namespace JalteNor.Tests
             var sm2 = new SM2Engine(SM2Engine.Mode.C1C3C2);
             sm2.Init(false, store.GetKey(alias).Key);
             string sessionKey = System.Text.Encoding.UTF8.GetString(sm2.ProcessBlock(encKey, 0, encKey.Length));
+            Assert.DoesNotMatch("^[0-9a-f]{16}$", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(sessionKey)));
 
             Assert.True(api.GGZY_SymDecryptFile(sessionKey, src + ".enc", src + ".dec"), api.GGZY_GetLastError());
             Assert.Equal(File.ReadAllBytes(src), File.ReadAllBytes(src + ".dec"));
