@@ -14,6 +14,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Resources;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security.Policy;
 using System.Security.Principal;
@@ -90,8 +91,9 @@ namespace JalteNor
            
             try
             {
-                // USBJc runs on the WMI event thread and on a background task, and it updates
-                // controls directly. With this check on, those updates would throw.
+                // USBJc runs on the WMI event thread and on a background task and updates the
+                // controls through Invoke, but the diagnosis repairs (YjjcHelper) still update
+                // their rows from the worker thread. With this check on, those updates would throw.
                 Control.CheckForIllegalCrossThreadCalls = false; 
 
                 BindPanel();
@@ -117,7 +119,7 @@ namespace JalteNor
         //启动证书服务
         private void StartRun()
         {
-            // Any failure here is swallowed, so the form still finishes loading.
+            // Any failure here is logged, so the form still finishes loading.
             try
             {
                 //启动证书服务
@@ -145,10 +147,9 @@ namespace JalteNor
                     SystemHelper.SetAutoRun("JalteNorService", "南京公共资源交易CA互联互通助手服务", true);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                  
-                
+                LogHelper.WriteLog("StartRun", ex);
             }
         }
 
@@ -165,7 +166,7 @@ namespace JalteNor
                     string file = sysDisk + "ggzylog.dll";
                     if (File.Exists(file) == false)
                     {
-                        File.Create(file);
+                        File.Create(file).Close();
                     }
                 }
             }
@@ -200,10 +201,11 @@ namespace JalteNor
         } 
        /// <param name="insert">是否为插入</param>
        /// <param name="isjc">是否检测USBKey</param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void USBJc(bool insert, bool isjc=true)
         {
             Log4Helper.WriteLog("USBJc","insert="+ insert.ToString()+";isjc="+isjc.ToString());
-            uC_Yjjc.ShowIndex();
+            this.Invoke(new Action(uC_Yjjc.ShowIndex));
             // Cleared on every scan, before the early return below.
             Program.configEntity.RaModel = null;
 
@@ -260,7 +262,7 @@ namespace JalteNor
             {
                 this.Invoke(new Action(this.Show));
 
-                this.PicMenu_Click(picHome, new EventArgs());
+                this.Invoke(new Action(() => this.PicMenu_Click(picHome, new EventArgs())));
                 this.uC_Home.ShowPan(3, "请插入您的UKey");
                 this.uC_Home.ShowDriverInfo();
             }

@@ -188,15 +188,43 @@ namespace JalteNor.Tests
             return JObject.Parse(new WebClient { Encoding = Encoding.UTF8 }.DownloadString(center.Server.BaseUrl + path))["data"];
         }
 
-        /// <summary>The SMS step: the code is sent, the tester reads it from the server, the persons of the phone are listed.</summary>
+        /// <summary>The code is sent by the page's button; the tester reads it from the server.</summary>
+        private string SendCode(string button)
+        {
+            Func<int> sent = () => Get("/dev-api/hlht/msg/list?tel=" + Tel)?.Count() ?? 0;
+            int before = sent();
+            uc.SendYzm(Tel, button);
+            Wait(() => sent() > before);
+            return Regex.Match(Get("/dev-api/hlht/msg/list?tel=" + Tel)[0]["message"].ToString(), "您的验证码([0-9]+)").Groups[1].Value;
+        }
+
+        /// <summary>The SMS step: the code is sent and the persons of the phone are listed.</summary>
         private string SmsCode()
         {
-            uc.SendYzm(Tel, "btnYzm");
-            Wait(() => uc.yzmStr != "" && Get("/dev-api/hlht/msg/list?tel=" + Tel)?[0]["message"].ToString().Contains("您的验证码" + uc.yzmStr) == true);
-            string code = Regex.Match(Get("/dev-api/hlht/msg/list?tel=" + Tel)[0]["message"].ToString(), "您的验证码([0-9]+)").Groups[1].Value;
+            string code = SendCode("btnYzm");
             uc.Cx(Tel, code);
             Wait(() => page.Called("showList(") != null);
             return code;
+        }
+
+        /// <summary>The phone app answers the screen's QR session with a token's certificates and a seal.</summary>
+        private void Answer(string token)
+        {
+            JToken session = Get("/dev-api/app/qrcode/list")[0];
+            Assert.Equal("09", session["type"].ToString());
+            string answer = JsonConvert.SerializeObject(new
+            {
+                uuid = session["uuid"].ToString(), type = "09", code = "200", msg = "",
+                data = new
+                {
+                    appKeyId = "mobileca-test", certBase64 = Cert(token + ".p12"), encryptCertBase64 = Cert(token + ".enc.p12"),
+                    seals = new[] { new SealInfoVo { signName = "张三", signImg = "R0lGODlhAQABAAAAACw=", signExt = "gif", signWidth = "4", signHeight = "2", signType = "2" } }
+                }
+            });
+            WebClient phone = new WebClient { Encoding = Encoding.UTF8 };
+            phone.Headers[HttpRequestHeader.ContentType] = "application/json";
+            phone.UploadString(center.Server.BaseUrl + "/dev-api/app/qrcode/answer", answer);
+            Wait(() => page.Called("setAppInfo(") != null);
         }
 
         private HuiYuanInfoModel ActiveMember()
@@ -213,13 +241,19 @@ namespace JalteNor.Tests
         }
 
         [Fact]
-        public void SmsCodeKeptAndPersonsOfThePhoneListed()
+        public void SmsCodeListsThePersonsOfItsPhoneOnce()
         {
             Open();
-            // the code the tester read from the server is the one the screen checks
-            string code = SmsCode();
-            Assert.Equal(uc.yzmStr, code);
+            string code = SendCode("btnYzm");
             Assert.NotNull(page.Called("showDjs(\"btnYzm\")"));
+            // the code is refused for another phone, opens its own phone's list, and is then used up
+            uc.Cx("13800000009", code);
+            // the message box's loop left Mono's Windows Forms context on this thread
+            SynchronizationContext.SetSynchronizationContext(completions);
+            uc.Cx(Tel, code);
+            Wait(() => page.Called("showList(") != null);
+            uc.Cx(Tel, code);
+            Assert.Equal(2, dialogs.Count(d => d.Contains("验证码错误")));
             Assert.Contains("\"usercode\":\"" + IdCard + "\"", page.Called("showList("));
             Assert.Contains("\"usertype\":\"2\"", page.Called("showList("));
         }
@@ -245,6 +279,55 @@ namespace JalteNor.Tests
             Assert.Equal(JTokenType.Null, key["sealList"].Type);
             Assert.EndsWith("\"张三\",\"13800000001\")');", page.Called("setUkeyInfo("));
             Assert.Empty(dialogs);
+
+            // a later read that fails (the person's key for the unit) leaves the page no key
+            Plug("sm2");
+            uc.GetUkeyInfo("南京测试建设有限公司", "91320100MA1TE5T01Q");
+            Wait(() => dialogs.Count > 0);
+            Assert.Contains("两者信息不匹配", dialogs.Single());
+            Assert.Equal("", uc.KeyModelStr);
+        }
+
+        [Fact]
+        public void KeyWithoutReadableCodeGoesNoFurther()
+        {
+            // the RA rules give no certificate code (type 03, info 144)
+            string rules = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86) + "\\ggzyRegex.json";
+            string original = File.ReadAllText(rules);
+            JArray ras = JArray.Parse(original);
+            foreach (JToken ra in ras)
+                ra["zzList"] = new JArray(ra["zzList"].Where(z => (string)z["type"] != "03"));
+            File.WriteAllText(rules, ras.ToString());
+            try
+            {
+                Plug("rsa");
+                Open();
+                uc.GetUkeyNum();
+                uc.VerifyPin("123456");
+                Assert.Contains("证件号码读取失败", dialogs.Single());
+                Assert.Null(page.Called("hidediv("));
+            }
+            finally
+            {
+                File.WriteAllText(rules, original);
+            }
+        }
+
+        [Fact]
+        public void UnitFromZtkActivatedWithMobileCertificate()
+        {
+            Plug("rsa");
+            Open();
+            uc.GetUkeyNum();
+            uc.VerifyPin("123456");
+            Wait(() => page.Called("showList(") != null);
+            // no key read: the unit's certificate comes from the phone
+            uc.GetQrCode();
+            Answer("rsa");
+            Assert.EndsWith(",\"南京测试建设有限公司\",\"91320100MA1TE5T01Q\",\"\")');", page.Called("setAppInfo("));
+            uc.SaveHuiYuan("", "南京测试建设有限公司", "91320100MA1TE5T01Q", "张三", Tel, SendCode("btnYzm2"));
+            Wait(() => dialogs.Count > 0);
+            Assert.Contains("激活成功！", dialogs.Single());
         }
 
         [Fact]
@@ -276,31 +359,15 @@ namespace JalteNor.Tests
             string code = SmsCode();
             uc.GetQrCode();
             Assert.NotNull(page.Called("showQrCode("));
-            JToken session = Get("/dev-api/app/qrcode/list")[0];
-            Assert.Equal("09", session["type"].ToString());
-
             // the phone app answers the session with its certificates and seals
-            string signCert = Cert("sm2.p12");
-            string answer = JsonConvert.SerializeObject(new
-            {
-                uuid = session["uuid"].ToString(), type = "09", code = "200", msg = "",
-                data = new
-                {
-                    appKeyId = "mobileca-test", certBase64 = signCert, encryptCertBase64 = Cert("sm2.enc.p12"),
-                    seals = new[] { new SealInfoVo { signName = "张三", signImg = "R0lGODlhAQABAAAAACw=", signExt = "gif", signWidth = "4", signHeight = "2", signType = "2" } }
-                }
-            });
-            WebClient phone = new WebClient { Encoding = Encoding.UTF8 };
-            phone.Headers[HttpRequestHeader.ContentType] = "application/json";
-            phone.UploadString(center.Server.BaseUrl + "/dev-api/app/qrcode/answer", answer);
-            Wait(() => page.Called("setAppInfo(") != null);
+            Answer("sm2");
             Assert.EndsWith(",\"张三\",\"" + IdCard + "\",\"\")');", page.Called("setAppInfo("));
 
             uc.SaveHuiYuan("", "张三", IdCard, "张三", Tel, code);
             Wait(() => dialogs.Count > 0);
             Assert.Contains("激活成功！", dialogs.Single());
             HuiYuanInfoModel member = ActiveMember();
-            Assert.Equal(signCert, member.signcert);
+            Assert.Equal(Cert("sm2.p12"), member.signcert);
             Assert.Null(member.devicenum);
             Assert.Equal("张三", Assert.Single(JHApi.ListByKeySn("3B01").data.data).signName);
         }

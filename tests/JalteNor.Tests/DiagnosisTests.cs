@@ -242,11 +242,11 @@ namespace JalteNor.Tests
 
             string[] rows = Rows(pdf);
             Assert.Equal(new[] {
-                "南京公共资源云签章工具", "南京公共资源云签章工具=检测正常", "KGClientServer.exe=检测正常", "KGSignatureService.exe=安装异常",
+                "南京公共资源云签章工具", "南京公共资源云签章工具=检测正常", "KGClientServer.exe=安装异常", "KGSignatureService.exe=检测异常",
                 "江苏公共资源签章工具", ".NET Framework 3.5=检测正常" }, rows.Take(6));
             Assert.StartsWith("VC2013运行库=", rows[6]);
             Assert.Equal(new[] { "南京公共资源金格签章工具2.5", "南京公共资源金格签章工具2.5=检测正常" }, rows.Skip(7));
-            // the seal client's service isn't running: its installer was fetched for the repair
+            // neither of the seal client's processes runs: its installer was fetched once, for the first row's repair
             Assert.Equal(CacheApi.GetPlugsList().data.Single(p => p.id == "8").fileHash, FileHelper.ComputeMD5(installer));
             // only the group whose checks all passed offers to open the sample PDF, with a button of the UI thread
             Control panJc = pdf.Controls.Find("panJc", true)[0];

@@ -97,7 +97,6 @@ function showForm(username, usercode) {
     $("#username").val(username);
     $("#usercode").val(usercode);
     $("#phone_number").val($("#phone_number").val() || $("#tel").val());
-    $("#yzm2").val($("#yzm2").val() || $("#yzm").val());
     showStep("divform");
 }
 //UKey信息，ZTK单位另带证书持有人和手机号

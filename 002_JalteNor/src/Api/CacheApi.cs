@@ -147,10 +147,10 @@ namespace JalteNor.Api
 			{
 				string fileName = Application.StartupPath + "/Cache/JyxtList.txt";
 				string cache = CacheHelper.GetCache(fileName);
-				// There is no empty-cache check here, unlike the lists above. An empty file goes
-				// straight to the deserializer, so the result depends on how Json.NET handles that
-				// input instead of producing "400".
-				retEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<RetEntity<List<JyxtModel>>>(cache);
+				// There is no empty-cache check here, unlike the lists above. An empty file gives no
+				// entity from the deserializer, so the result keeps its default "500" instead of
+				// producing "400".
+				retEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<RetEntity<List<JyxtModel>>>(cache) ?? retEntity;
 				return retEntity;
 			}
 			catch (Exception exception)
@@ -186,7 +186,7 @@ namespace JalteNor.Api
 				// becomes Cache/Region.txt.
 				string fileName = Application.StartupPath + "/Cache/" + name + ".txt";
 				string cache = CacheHelper.GetCache(fileName);
-				retEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<RetEntity<List<DicModel>>>(cache);
+				retEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<RetEntity<List<DicModel>>>(cache) ?? retEntity;
 				return retEntity;
 			}
 			catch (Exception exception)
@@ -205,7 +205,7 @@ namespace JalteNor.Api
 			{
 				string fileName = Application.StartupPath + "/Cache/ZhuShouNewPlugList.txt";
 				string cache = CacheHelper.GetCache(fileName);
-				retEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<RetEntity<List<PlugsModel>>>(cache);
+				retEntity = Newtonsoft.Json.JsonConvert.DeserializeObject<RetEntity<List<PlugsModel>>>(cache) ?? retEntity;
 				return retEntity;
 			}
 			catch (Exception exception)

@@ -40,7 +40,7 @@ namespace JalteNor.Api
                 // two calls or the body will no longer match its signature.
                 string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<object>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<object>>(retstr) ?? retEntity;
 
             }
             catch (Exception ex)
@@ -81,7 +81,7 @@ namespace JalteNor.Api
             List<UserModel> userLists = new List<UserModel>();
             // Unit entries are added before person entries, so units always come first in the
             // combined list.
-            if (dwRe.code == "200")
+            if (dwRe.code == "200" && dwRe.data != null)
             {
                 foreach (UserDwModel item in dwRe.data)
                 {
@@ -127,7 +127,7 @@ namespace JalteNor.Api
                 return retEntity;
             }
             List<UserModel> userLists = new List<UserModel>();
-            if (dwRe.code == "200")
+            if (dwRe.code == "200" && dwRe.data != null)
             {
                 foreach (UserDwModel item in dwRe.data)
                 {
@@ -246,7 +246,7 @@ namespace JalteNor.Api
                 // parsing throws. The other lookups log after parsing, so a parse failure skips
                 // their log line.
                 LogHelper.WriteLog( "GetDwUserListByCode",retstr);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<List<UserDwModel>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<List<UserDwModel>>>(retstr) ?? retEntity;
             }
             catch (Exception ex)
             {
@@ -273,7 +273,7 @@ namespace JalteNor.Api
                 string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/legalperson";
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<List<UserDwModel>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<List<UserDwModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetDwUserList",retstr);
 
 
@@ -298,7 +298,7 @@ namespace JalteNor.Api
                 string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/center/user";
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<List<UserPersonModel>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<List<UserPersonModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetPersonUserList",retstr);
 
             }
@@ -334,7 +334,7 @@ namespace JalteNor.Api
                 string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/huiyuanuser";
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<List<HuiYuanInfoModel>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<List<HuiYuanInfoModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetHuiYuanListByCode",retstr);
             }
             catch (Exception ex)
@@ -370,7 +370,7 @@ namespace JalteNor.Api
                 string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/huiyuanuser";
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<List<HuiYuanInfoModel>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<List<HuiYuanInfoModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetHuiYuanList",retstr);
             }
             catch (Exception ex)
@@ -398,7 +398,7 @@ namespace JalteNor.Api
                 string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/huiyuanuser";
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<List<HuiYuanInfoModel>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<List<HuiYuanInfoModel>>>(retstr) ?? retEntity;
                 // True only when at least one returned record has auditstatus "3". A non-200 reply
                 // or any exception yields false, the same as no match.
                 if (retEntity.code == "200" && retEntity.data.Where(u => u.auditstatus == "3").ToList().Count() > 0)
@@ -434,7 +434,7 @@ namespace JalteNor.Api
                 string apiurl = "/dev-api/hlht/jh/huiyuanuser/insert";
 
                 string retstr = HttpWebJHHelper.GetReqData(apiurl, jsonStr, "post", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<int>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<int>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "AddHuiYuan",retstr);
             }
             catch (Exception ex)
@@ -463,7 +463,7 @@ namespace JalteNor.Api
 
                 // Updates go out as PUT, while inserts use POST.
                 string retstr = HttpWebJHHelper.GetReqData(apiurl, jsonStr, "put", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<int>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<int>>(retstr) ?? retEntity;
                 LogHelper.WriteLog("UpdateHuiYuan", retstr);
             }
             catch (Exception ex)
@@ -496,7 +496,7 @@ namespace JalteNor.Api
                 string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/exca";
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<List<CAModel>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<List<CAModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetCAList",retstr);
             }
             catch (Exception ex)
@@ -525,7 +525,7 @@ namespace JalteNor.Api
                 string apiurl = "/dev-api/hlht/jh/exca/insert";
 
                 string retstr = HttpWebJHHelper.GetReqData(apiurl, jsonStr, "post", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<int>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<int>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "AddCA",retstr);
             }
             catch (Exception ex)
@@ -554,7 +554,7 @@ namespace JalteNor.Api
 
                 // CA updates also use PUT.
                 string retstr = HttpWebJHHelper.GetReqData(apiurl, jsonStr, "put", AppHelper.appkeyid, Sign);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<int>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<int>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "UpdateCA",retstr);
             }
             catch (Exception ex)
@@ -587,7 +587,7 @@ namespace JalteNor.Api
                 string Sign = AppHelper.HMACSHA1Text(jsonStr, AppHelper.appsecret);
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, jsonStr, "post", AppHelper.appkeyid, Sign);
                 LogHelper.WriteLog( "ListByKeySn",retstr);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<SealResModel<List<SealInfoVo>>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<SealResModel<List<SealInfoVo>>>>(retstr) ?? retEntity;
             }
             catch (Exception ex)
             {
@@ -617,7 +617,7 @@ namespace JalteNor.Api
                 string Sign = AppHelper.HMACSHA1Text(jsonStr, AppHelper.appsecret);
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, jsonStr, "post", AppHelper.appkeyid, Sign);
                 LogHelper.WriteLog( "AddSeal",retstr);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<SealResModel<SealReqModel>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<SealResModel<SealReqModel>>>(retstr) ?? retEntity;
             }
             catch (Exception ex)
             {
@@ -647,7 +647,7 @@ namespace JalteNor.Api
                 string Sign = AppHelper.HMACSHA1Text(jsonStr, AppHelper.appsecret);
                 string retstr = HttpWebJHHelper.GetReqData(sendUrl, jsonStr, "post", AppHelper.appkeyid, Sign);
                 LogHelper.WriteLog( "DelSeal",retstr);
-                retEntity = JsonConvert.DeserializeObject<RetEntity<SealResModel<object>>>(retstr);
+                retEntity = JsonConvert.DeserializeObject<RetEntity<SealResModel<object>>>(retstr) ?? retEntity;
             }
             catch (Exception ex)
             {

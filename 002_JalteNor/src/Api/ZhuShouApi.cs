@@ -41,7 +41,7 @@ namespace JalteNor.Api
                     var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
                     string result = HttpWebJHHelper.GetReqData(url,"","get",AppHelper.appkeyid,hmac2);
 
-                    ret = JsonConvert.DeserializeObject<RetEntity<List<InfoKeyModel>>>(result);
+                    ret = JsonConvert.DeserializeObject<RetEntity<List<InfoKeyModel>>>(result) ?? ret;
                     string cachePath = Application.StartupPath + "/Cache/CAList.txt";
                     string ggzyPath = Application.StartupPath + "/Cache/ggzy.json";
                     // Caches are written only on 200: the raw reply goes to CAList.txt and just
@@ -107,7 +107,7 @@ namespace JalteNor.Api
 
                     var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
                     string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
-                    ret = JsonConvert.DeserializeObject<RetEntity<List<InfoRaModel>>>(result);
+                    ret = JsonConvert.DeserializeObject<RetEntity<List<InfoRaModel>>>(result) ?? ret;
                     string cachePath = Application.StartupPath + "/Cache/CARegexList.txt";
                     string ggzyPath = Application.StartupPath + "/Cache/ggzyRegex.json";
                     if (ret.code == "200")
@@ -158,7 +158,7 @@ namespace JalteNor.Api
                     string url = Program.configEntity .ApiUrl + "/dev-api/system/plugfile/all/list";
                     var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
                     string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
-                    ret = JsonConvert.DeserializeObject<RetEntity<List<PlugFileEntity>>>(result);
+                    ret = JsonConvert.DeserializeObject<RetEntity<List<PlugFileEntity>>>(result) ?? ret;
                     string cachePath = Application.StartupPath + "/Cache/PlugFileList.txt";
                     if (ret.code == "200")
                     {
@@ -192,7 +192,7 @@ namespace JalteNor.Api
                     string url = Program.configEntity.ApiUrl + "/dev-api/system/apiuser/query/plug/list";
                     var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
                     string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
-                    ret = JsonConvert.DeserializeObject<RetEntity<List<AppModel>>>(result);
+                    ret = JsonConvert.DeserializeObject<RetEntity<List<AppModel>>>(result) ?? ret;
                     string cachePath = Application.StartupPath + "/Cache/AppList.txt";
                     string ggzyPath = Application.StartupPath + "/Cache/ggzyApp.json";
                     if (ret.code == "200")
@@ -246,7 +246,7 @@ namespace JalteNor.Api
                 var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
                 string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
 
-                ret = JsonConvert.DeserializeObject<RetEntity<List<JyxtModel>>>(result);
+                ret = JsonConvert.DeserializeObject<RetEntity<List<JyxtModel>>>(result) ?? ret;
 
                 if (ret.code == "200")
                 {
@@ -279,7 +279,7 @@ namespace JalteNor.Api
 
                 // The contact reply is read into the same JyxtModel list type as the trading
                 // systems.
-                ret = JsonConvert.DeserializeObject<RetEntity<List<JyxtModel>>>(result);
+                ret = JsonConvert.DeserializeObject<RetEntity<List<JyxtModel>>>(result) ?? ret;
 
                 if (ret.code == "200")
                 {
@@ -313,7 +313,7 @@ namespace JalteNor.Api
                 var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
                 string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
 
-                ret = JsonConvert.DeserializeObject<RetEntity<List<DicModel>>>(result);
+                ret = JsonConvert.DeserializeObject<RetEntity<List<DicModel>>>(result) ?? ret;
 
                 if (ret.code == "200")
                 {
@@ -347,7 +347,7 @@ namespace JalteNor.Api
                 var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
                 string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
 
-                ret = JsonConvert.DeserializeObject<RetEntity<List<PlugsModel>>>(result);
+                ret = JsonConvert.DeserializeObject<RetEntity<List<PlugsModel>>>(result) ?? ret;
 
                 if (ret.code == "200")
                 {
@@ -378,7 +378,7 @@ namespace JalteNor.Api
                 // This variant sends no signature and uses HttpWebHelper. Neither version call
                 // writes a cache.
                 string result = HttpWebHelper.GetReqData(url, "", "get","");
-                ret = JsonConvert.DeserializeObject<RetEntity<ZhuShouEntity>>(result);
+                ret = JsonConvert.DeserializeObject<RetEntity<ZhuShouEntity>>(result) ?? ret;
 
             }
             catch (Exception ex)
@@ -403,7 +403,7 @@ namespace JalteNor.Api
                 var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
                 string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
 
-                ret = JsonConvert.DeserializeObject<RetEntity<ZhuShouEntity>>(result);
+                ret = JsonConvert.DeserializeObject<RetEntity<ZhuShouEntity>>(result) ?? ret;
 
             }
             catch (Exception ex)

@@ -78,7 +78,7 @@ namespace JalteNor.Main
                         {
                             continue;
                         }
-                        liststr.Append("<div id='divdriver" + item.id + "' class='divfl divfl" + item.plugType + "'  >");
+                        liststr.Append("<div id='divdriver" + WebUtility.HtmlEncode(item.id) + "' class='divfl divfl" + WebUtility.HtmlEncode(item.plugType) + "'  >");
                         liststr.Append("<div class=\"divlist\">");
                         liststr.AppendFormat("<div class=\"divimg\"><img src=\"{0}\" /></div>", WebUtility.HtmlEncode(Program.configEntity.FileUrl + item.img));
                         liststr.Append("<div class=\"divremark\">");
@@ -98,15 +98,15 @@ namespace JalteNor.Main
                             if (!string.IsNullOrEmpty(item.versionpath) && item.versionpath.Split('@').Length == 2)
                             {
                                 string installversion = RegistryHelper.GetValue(item.versionpath.Split('@')[0], item.versionpath.Split('@')[1]);
-                                Version v1 = new Version(installversion);
+                                Version v1;
                                 Version v2 = new Version(item.version);
-                                if (v2 > v1)
+                                if (!Version.TryParse(installversion, out v1) || v2 > v1)
                                 {
                                     FileHelper.CheckFileHash(saveFile, item.fileHash);
                                     if (File.Exists(saveFile))
                                     {
                                         liststr.Append("<div>");
-                                        liststr.AppendFormat("<div class=\"btn btn_update\" onclick=\"updateFile('{0}',1)\">", item.id);
+                                        liststr.AppendFormat("<div class=\"btn btn_update\" onclick=\"updateFile('{0}',1)\">", JsArg(item.id));
                                         liststr.AppendFormat("升级");
                                         liststr.Append("</div>");
                                         liststr.Append("</div>");
@@ -114,7 +114,7 @@ namespace JalteNor.Main
                                     else
                                     {
                                         liststr.Append("<div>");
-                                        liststr.AppendFormat("<div class=\"btn btn_update\" onclick=\"updateFile('{0}',0)\">", item.id);
+                                        liststr.AppendFormat("<div class=\"btn btn_update\" onclick=\"updateFile('{0}',0)\">", JsArg(item.id));
                                         liststr.AppendFormat("升级");
                                         liststr.Append("</div>");
                                         liststr.Append("</div>");
@@ -138,7 +138,7 @@ namespace JalteNor.Main
                                 if (!string.IsNullOrEmpty(uninstallstr))
                                 {
                                     liststr.Append("<div>");
-                                    liststr.AppendFormat("<div class=\"btn btn_uninstall\" onclick=\"uninstallById({0})\">", item.id);
+                                    liststr.AppendFormat("<div class=\"btn btn_uninstall\" onclick=\"uninstallById('{0}')\">", JsArg(item.id));
                                     liststr.AppendFormat("卸载");
                                     liststr.Append("</div>");
                                     liststr.Append("</div>");
@@ -150,7 +150,7 @@ namespace JalteNor.Main
                                 if (File.Exists(saveFile))
                                 {
                                     liststr.Append("<div>");
-                                    liststr.AppendFormat("<div class=\"btn btn_install\" onclick=\"installFile('{0}',1)\">", item.id);
+                                    liststr.AppendFormat("<div class=\"btn btn_install\" onclick=\"installFile('{0}',1)\">", JsArg(item.id));
                                     liststr.AppendFormat("重新安装");
                                     liststr.Append("</div>");
                                     liststr.Append("</div>");
@@ -158,7 +158,7 @@ namespace JalteNor.Main
                                 else
                                 {
                                     liststr.Append("<div>");
-                                    liststr.AppendFormat("<div class=\"btn btn_install\" onclick=\"downFile('{0}',{1})\">", JsArg(item.downurl), item.id);
+                                    liststr.AppendFormat("<div class=\"btn btn_install\" onclick=\"downFile('{0}','{1}')\">", JsArg(item.downurl), JsArg(item.id));
                                     liststr.AppendFormat("重新安装");
                                     liststr.Append("</div>");
                                     liststr.Append("</div>");
@@ -171,7 +171,7 @@ namespace JalteNor.Main
                             if (File.Exists(saveFile))
                             {
                                 liststr.Append("<div>");
-                                liststr.AppendFormat("<div class=\"btn btn_install\"onclick=\"installFile('{0}')\">", item.id);
+                                liststr.AppendFormat("<div class=\"btn btn_install\"onclick=\"installFile('{0}')\">", JsArg(item.id));
                                 liststr.AppendFormat("安装");
                                 liststr.Append("</div>");
                                 liststr.Append("</div>");
@@ -179,7 +179,7 @@ namespace JalteNor.Main
                             else
                             {
                                 liststr.Append("<div>");
-                                liststr.AppendFormat("<div class=\"btn btn_down\" onclick=\"downFile('{0}',{1})\">", JsArg(item.downurl), item.id);
+                                liststr.AppendFormat("<div class=\"btn btn_down\" onclick=\"downFile('{0}','{1}')\">", JsArg(item.downurl), JsArg(item.id));
                                 liststr.AppendFormat("下载");
                                 liststr.Append("</div>");
                                 liststr.Append("</div>");
@@ -188,7 +188,7 @@ namespace JalteNor.Main
 
                         liststr.Append("</div>");
                         liststr.Append("</div>");
-                        liststr.Append("<div class=\"divdown hidden\" id='divdown" + item.id + "' >");
+                        liststr.Append("<div class=\"divdown hidden\" id='divdown" + WebUtility.HtmlEncode(item.id) + "' >");
                         liststr.Append("<div class=\"skills percent\">&nbsp;</div>");
                         liststr.Append(" </div>");
                         liststr.Append(" </div>");
@@ -269,25 +269,36 @@ namespace JalteNor.Main
                     //定义文件下载完成后触发的事件
                     wc.DownloadFileCompleted += (sender, e) =>
                     {
-                        if (FileHelper.CheckFileHash(tmpfile, entity.fileHash))
+                        try
                         {
-                            File.Copy(tmpfile, savefile, true);
-                            File.Delete(tmpfile);
-                            webBrowser1.Document.InvokeScript("installFile", new object[] { id });
+                            if (FileHelper.CheckFileHash(tmpfile, entity.fileHash))
+                            {
+                                File.Copy(tmpfile, savefile, true);
+                                File.Delete(tmpfile);
+                                webBrowser1.Document.InvokeScript("installFile", new object[] { id });
+                            }
+                            else
+                            {
+                                File.Delete(tmpfile);
+                                FormHelper.ShowWarning("插件下载失败！","插件下载");
+                                StringBuilder htmlb = new StringBuilder();
+                                htmlb.Append("<div>");
+                                htmlb.AppendFormat("<div class=\"btn btn_down\"onclick=\"downFile('{0}','{1}')\">", JsArg(entity.downurl), JsArg(entity.id));
+                                htmlb.AppendFormat("下载");
+                                htmlb.Append("</div>");
+                                htmlb.Append("</div>");
+                                webBrowser1.Document.InvokeScript("showInfo", new object[] { entity.id, htmlb.ToString() });
+                            }
                         }
-                        else
+                        catch (Exception ex)
                         {
-                            File.Delete(tmpfile);
-                            FormHelper.ShowWarning("插件下载失败！","插件下载");
-                            StringBuilder htmlb = new StringBuilder();
-                            htmlb.Append("<div>");
-                            htmlb.AppendFormat("<div class=\"btn btn_down\"onclick=\"downFile('{0}',{1})\">", JsArg(entity.downurl), entity.id);
-                            htmlb.AppendFormat("下载");
-                            htmlb.Append("</div>");
-                            htmlb.Append("</div>");
-                            webBrowser1.Document.InvokeScript("showInfo", new object[] { entity.id, htmlb.ToString() });
+                            FormHelper.ShowWarning(ex.Message, "插件下载");
                         }
-                        Program.configEntity.lisDown.Remove(entity.id);
+                        finally
+                        {
+                            Program.configEntity.lisDown.Remove(entity.id);
+                            wc.Dispose();
+                        }
                     };
                     wc.DownloadFileAsync(new Uri(url), tmpfile);
                 }
@@ -416,7 +427,7 @@ namespace JalteNor.Main
                 if (File.Exists(saveFile))
                 {
                     htmlb.Append("<div>");
-                    htmlb.AppendFormat("<div class=\"btn btn_install\"onclick=\"installFile('{0}')\">", entity.id);
+                    htmlb.AppendFormat("<div class=\"btn btn_install\"onclick=\"installFile('{0}')\">", JsArg(entity.id));
                     htmlb.AppendFormat("安装");
                     htmlb.Append("</div>");
                     htmlb.Append("</div>");
@@ -424,7 +435,7 @@ namespace JalteNor.Main
                 else
                 {
                     htmlb.Append("<div>");
-                    htmlb.AppendFormat("<div class=\"btn btn_down\"onclick=\"downFile('{0}',{1})\">", JsArg(entity.downurl), entity.id);
+                    htmlb.AppendFormat("<div class=\"btn btn_down\"onclick=\"downFile('{0}','{1}')\">", JsArg(entity.downurl), JsArg(entity.id));
                     htmlb.AppendFormat("下载");
                     htmlb.Append("</div>");
                     htmlb.Append("</div>");

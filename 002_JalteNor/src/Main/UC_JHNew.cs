@@ -25,7 +25,8 @@ namespace JalteNor.Main
         private string signature_unit = "";
         private string authority_unit = "";
 
-        public string yzmStr { set; get; } = "";
+        private string yzmStr = "";
+        private string yzmTel = "";
         RetEntity<List<UserModel>> retUserEntity = new RetEntity<List<UserModel>>();
 
         public UC_JHNew()
@@ -149,12 +150,14 @@ namespace JalteNor.Main
                     webBrowser1.Document.InvokeScript("closePin", new object[] { "" });
                     webBrowser1.Document.InvokeScript("closeLoading", new object[] { "" });
                     FormHelper.ShowWarning("用户名称读取失败，无法激活！", "UKey检测");
+                    return;
                 }
                 if (string.IsNullOrEmpty(certCodeStr))
                 {
                     webBrowser1.Document.InvokeScript("closePin", new object[] { "" });
                     webBrowser1.Document.InvokeScript("closeLoading", new object[] { "" });
                     FormHelper.ShowWarning("证件号码读取失败，无法激活！", "UKey检测");
+                    return;
                 }
                 if (DateTime.Now > DateTime.Parse(yxqStr))
                 {
@@ -213,7 +216,7 @@ namespace JalteNor.Main
         {
             byte[] buffer = new byte[4];
             ran.GetBytes(buffer);
-            return (int)(BitConverter.ToUInt32(buffer, 0) % 9);
+            return (int)(BitConverter.ToUInt32(buffer, 0) % 10);
         }
 
         /// <summary>
@@ -233,6 +236,7 @@ namespace JalteNor.Main
             bw.DoWork += (s, e) =>
             {
                 yzmStr = GenYzm();
+                yzmTel = tel;
                 retEntity = JHApi.SendYzm(tel, yzmStr);
             };
             bw.RunWorkerCompleted += (s, e) =>
@@ -265,11 +269,12 @@ namespace JalteNor.Main
             }
             else
             {
-                if (yzm != yzmStr)
+                if (yzm != yzmStr || tel != yzmTel)
                 {
                     FormHelper.ShowWarning("验证码错误，请重新输入！", "验证码");
                     return;
                 }
+                yzmStr = "";
             }
             webBrowser1.Document.InvokeScript("showLoading", new object[] { "数据查询中，请稍后。。。" });
             BackgroundWorker bw = new BackgroundWorker();
@@ -401,8 +406,10 @@ namespace JalteNor.Main
                 //下载
                 if (!File.Exists(exePath))
                 {
-                    WebClient myWebClient = new WebClient();
-                    myWebClient.DownloadFile(url, tmpPath);
+                    using (WebClient myWebClient = new WebClient())
+                    {
+                        myWebClient.DownloadFile(url, tmpPath);
+                    }
                     Thread.Sleep(500);
                     //判断文件hash
                     if (FileHelper.CheckFileHash(tmpPath, item.fileHash))
@@ -425,6 +432,7 @@ namespace JalteNor.Main
             }
             catch (Exception ex)
             {
+                LogHelper.WriteLog(ex.Message, ex);
             }
             return bSuccess;
         }
@@ -468,7 +476,7 @@ namespace JalteNor.Main
             }
             catch (Exception ex)
             {
-
+                LogHelper.WriteLog(ex.Message, ex);
             }
             return bSuccess;
         }
@@ -481,6 +489,7 @@ namespace JalteNor.Main
             jhlx = 1;
             timer1.Enabled = false;
             model = new JHUKeyModel();
+            KeyModelStr = "";
             msg = "";
 
             BackWorkHelper.Run(() =>
@@ -764,7 +773,7 @@ namespace JalteNor.Main
                             SJMSuccess = TestDriverByCode(appModel.setup);
                             if (!SJMSuccess)
                             {
-                                msg = "安装异常，请到插件管理安装" + item.name + "后再试！";
+                                msg = "安装异常，请到插件管理安装" + (item != null ? item.name : appModel.name) + "后再试！";
                             }
                         }
                     }
@@ -1395,11 +1404,12 @@ namespace JalteNor.Main
                 }
                 else
                 {
-                    if (yzm != yzmStr)
+                    if (yzm != yzmStr || phone_number != yzmTel)
                     {
                         FormHelper.ShowWarning("验证码错误，请重新输入！", "验证码");
                         return;
                     }
+                    yzmStr = "";
                 }
             }
             usercode = usercode.Replace("证件号码：", "");
@@ -1425,7 +1435,7 @@ namespace JalteNor.Main
                 else if (userModel.usertype == "3")
                 {
                     retCA.dognum = userModel.userZTKDw.certModel.SERIAL_NUMBER;
-                    retCA.signcert = model.signcert;
+                    retCA.signcert = jhlx == 2 ? appJhResModel.certBase64 : model.signcert;
                 }
 
                 if (retCA != null)

@@ -29,9 +29,10 @@ namespace JalteNor.Main
         private System.Windows.Forms.Timer timer1;
 
         /// <summary>
-        /// 验证码
+        /// 验证码及接收手机号
         /// </summary>
-        public string yzmStr { get; set; } = "";
+        private string yzmStr = "";
+        private string yzmTel = "";
 
         /// <summary>
         /// 用户信息
@@ -138,6 +139,7 @@ namespace JalteNor.Main
             worker.DoWork += (s, e) =>
             {
                 yzmStr = GenYzm();
+                yzmTel = tel;
                 retEntity = JHApi.SendYzm(tel, yzmStr);
             };
 
@@ -164,11 +166,12 @@ namespace JalteNor.Main
                 FormHelper.ShowWarning("验证码错误，请重新输入！", "验证码");
                 return;
             }
-            if (yzm != yzmStr)
+            if (yzm != yzmStr || tel != yzmTel)
             {
                 FormHelper.ShowWarning("验证码错误，请重新输入！", "验证码");
                 return;
             }
+            yzmStr = "";
 
             this.webBrowser1.Document.InvokeScript("showLoading", new object[] { "数据查询中，请稍后。。。" });
 
@@ -280,9 +283,10 @@ namespace JalteNor.Main
 
                 if (!File.Exists(savePath))
                 {
-                    WebClient downClient = new WebClient();
-
-                    downClient.DownloadFile(downUrl, savePathTmp);
+                    using (WebClient downClient = new WebClient())
+                    {
+                        downClient.DownloadFile(downUrl, savePathTmp);
+                    }
                     Thread.Sleep(500);
                     //校验文件哈希
                     if (FileHelper.CheckFileHash(savePathTmp, item.fileHash))
@@ -369,6 +373,7 @@ namespace JalteNor.Main
             jhlx = 1;
             timer1.Enabled = false;
             model = new JHUKeyModel();
+            KeyModelStr = "";
             msg = "";
 
             BackWorkHelper.Run(
@@ -664,7 +669,7 @@ namespace JalteNor.Main
 
                             if (!flag)
                             {
-                                msg = "安装异常，请到插件管理安装" + item.name + "后再试！";
+                                msg = "安装异常，请到插件管理安装" + (item != null ? item.name : appModel.name) + "后再试！";
                             }
                         }
                     }
@@ -1145,11 +1150,12 @@ namespace JalteNor.Main
                     FormHelper.ShowWarning("验证码错误，请重新输入！", "验证码");
                     return;
                 }
-                if (yzm != yzmStr)
+                if (yzm != yzmStr || phone_number != yzmTel)
                 {
                     FormHelper.ShowWarning("验证码错误，请重新输入！", "验证码");
                     return;
                 }
+                yzmStr = "";
             }
 
             usercode = usercode.Replace("证件号码：", "");

@@ -137,9 +137,11 @@ namespace JalteNor.Main
                     }
                     else
                     {
-                        AddInfo("KGClientServer.exe", "检测正常", 0, "");
+                        // Each row shows its own process. One reinstall repairs both, so the
+                        // repair goes with the first row that failed.
+                        AddInfo("KGClientServer.exe", isKGClientServerOpen ? "检测正常" : "检测异常", isKGClientServerOpen ? 0 : 1, isKGClientServerOpen ? "" : "DownloadPlug|" + model.id);
                         System.Threading.Thread.Sleep(500);
-                        AddInfo("KGSignatureService.exe", "检测异常", 1, "DownloadPlug|" + model.id);
+                        AddInfo("KGSignatureService.exe", isKGSignatureServiceOpen ? "检测正常" : "检测异常", isKGSignatureServiceOpen ? 0 : 1, isKGClientServerOpen ? "DownloadPlug|" + model.id : "");
                         t = false;
                     }
 
@@ -150,7 +152,7 @@ namespace JalteNor.Main
             else
             {
                 t = false;
-                AddInfo("南京公共资源云签章工具", "检测异常", 1, "DownloadPlug|" + model.id);
+                AddInfo("南京公共资源云签章工具", "检测异常", 1, model != null ? "DownloadPlug|" + model.id : "");
             }
 
             System.Threading.Thread.Sleep(500);
@@ -327,6 +329,10 @@ namespace JalteNor.Main
                 lisPlugFile = ZhuShouApi.GetPlugFileList().data;
                 panJc.Invoke(new System.Action(() =>
                 {
+                    foreach (Control item in panJc.Controls.Cast<Control>().ToList())
+                    {
+                        item.Dispose();
+                    }
                     panJc.Controls.Clear();
                 }));
                 lisPlugs = CacheApi.GetPlugsList().data;
@@ -395,7 +401,10 @@ namespace JalteNor.Main
             finally
             {
                 SetProcessPercent(100);
-                labJc.Text = "检测完成";
+                labJc.Invoke(new System.Action(() =>
+                {
+                    labJc.Text = "检测完成";
+                }));
                 Program.configEntity.IsJc = false;
             }
         }
@@ -454,10 +463,14 @@ namespace JalteNor.Main
         public void OnitTest()
         {
             SetProcessPercent(5);
+            Program.configEntity.IsJc = true;
             var worker = new System.ComponentModel.BackgroundWorker();
             worker.DoWork += (s1, s2) =>
             {
-                labJc.Text = "检测中...";
+                labJc.Invoke(new System.Action(() =>
+                {
+                    labJc.Text = "检测中...";
+                }));
                 // Test and Retest both run a full check. Repair runs only the repair pass.
                 switch (currentState)
                 {
@@ -484,8 +497,8 @@ namespace JalteNor.Main
 
         private void btnJc_Click(object sender, EventArgs e)
         {
-            // IsJc stays true from the start of Test until its end, which keeps runs from
-            // overlapping.
+            // IsJc is set when OnitTest starts a run and cleared when the run ends, which keeps
+            // runs from overlapping.
             if (!Program.configEntity.IsJc)
                 OnitTest();
             

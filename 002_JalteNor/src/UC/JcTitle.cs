@@ -64,11 +64,13 @@ namespace JalteNor.UC
                     }
                     else
                     {
-                        Process process = new Process();
-                        process.StartInfo.FileName = fileName;
-                        string str5 = Application.StartupPath + @"\pdf\";
-                        process.StartInfo.Arguments = str5 + "test" + pdfType.ToString() + ".pdf";
-                        process.Start();
+                        using (Process process = new Process())
+                        {
+                            process.StartInfo.FileName = fileName;
+                            string str5 = Application.StartupPath + @"\pdf\";
+                            process.StartInfo.Arguments = "\"" + str5 + "test" + pdfType.ToString() + ".pdf\"";
+                            process.Start();
+                        }
                     }
                 }
                 catch (Exception exception)

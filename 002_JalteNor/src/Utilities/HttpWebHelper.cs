@@ -47,6 +47,7 @@ namespace JalteNor.Utilities
             }
             catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Close();
                 LogHelper.WriteLog(ex.Message, ex);
                 return null;
             }
@@ -64,9 +65,9 @@ namespace JalteNor.Utilities
             string data = "";
             try
             {
-                // A URL with no "http" is treated as relative and prefixed with the ApiUrl
-                // setting.
-                if (url.IndexOf("http") == -1)
+                // A URL that does not start with "http" is treated as relative and prefixed with
+                // the ApiUrl setting.
+                if (!url.StartsWith("http"))
                 {//当不是绝对路径的时候加上①api绝对路径
                     url = ConfigHelper.GetConfigValue("ApiUrl") + url;
                 }

@@ -20,8 +20,7 @@ namespace JalteNor.Utilities
         /// <returns></returns> 
         public static Stream GetReqStream(string url, string param, string reqMethod = "POST", string appkeyid = "", string signature = "", string contentType = "application/json")
         {
-            // Same as HttpWebHelper.GetReqStream, but it signs with appId and signature headers
-            // and does not log errors.
+            // Same as HttpWebHelper.GetReqStream, but it signs with appId and signature headers.
             try
             {
                 HttpWebRequest reqst = WebRequest.Create(url) as HttpWebRequest;
@@ -45,8 +44,10 @@ namespace JalteNor.Utilities
                 Stream responseStream = reqst.GetResponse().GetResponseStream();
                 return responseStream;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Close();
+                LogHelper.WriteLog(ex.Message, ex);
                 return null;
             }
         }
@@ -63,7 +64,7 @@ namespace JalteNor.Utilities
             string data = "";
             try
             {
-                if (url.IndexOf("http") == -1)
+                if (!url.StartsWith("http"))
                 {//当不是绝对路径的时候加上①api绝对路径
                     url = ConfigHelper.GetConfigValue("ApiUrl") + url;
                 }
