@@ -115,6 +115,50 @@ namespace JalteNor.Tests
         }
 
         [Fact]
+        public void EmptyReplyAndUnwrittenCacheGiveCode500()
+        {
+            // a server that answers every request with an empty body
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            HttpListener silent = new HttpListener();
+            silent.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            silent.Start();
+            System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+            {
+                try
+                {
+                    while (true)
+                        silent.GetContext().Response.Close();
+                }
+                catch (Exception)
+                {
+                }
+            });
+            Program.configEntity.ApiUrl = "http://127.0.0.1:" + port;
+            try
+            {
+                Assert.Equal("500", ZhuShouApi.GetZhuShouJyxtList().code);
+            }
+            finally
+            {
+                Program.configEntity.ApiUrl = center.Server.BaseUrl;
+                silent.Stop();
+            }
+
+            // the lists' caches before the program's start has written them
+            foreach (string name in new[] { "JyxtList", "pelbevo_plug", "ZhuShouNewPlugList" })
+                File.Delete(System.Windows.Forms.Application.StartupPath + "/Cache/" + name + ".txt");
+            Assert.Equal("500", CacheApi.GetJyxtCacheList().code);
+            Assert.Equal("500", CacheApi.GetDicList("pelbevo_plug").code);
+            Assert.Equal("500", CacheApi.GetPlugsList().code);
+            ZhuShouApi.GetZhuShouJyxtList();
+            ZhuShouApi.GetDicList("pelbevo_plug");
+            ZhuShouApi.GetZhuShouNewPlugList();
+        }
+
+        [Fact]
         public void UnitsAndPersonsByPhone()
         {
             RetEntity<List<UserModel>> users = JHApi.GetUserList("13800000001");

@@ -206,6 +206,7 @@ namespace JalteNor.Main
                         }
                     }
                 }
+                rgkSofeware.Close();
                 rgkSofeware = regkSofeware.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\RANGES");
                 string[] subRanges = rgkSofeware.GetSubKeyNames();
                 foreach (IpModel ip in lisExpIps)
@@ -234,6 +235,7 @@ namespace JalteNor.Main
 
                 // Zone 2 is the Internet Explorer trusted-sites zone. Each value is checked only
                 // if it is present, and the cast expects a DWORD. A missing value adds no row.
+                rgkSofeware.Close();
                 rgkSofeware = regkSofeware.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\Zones\2");
                 if (rgkSofeware.GetValue("1001") != null)
                 {
@@ -891,7 +893,10 @@ namespace JalteNor.Main
                 if (jclx == 0)
                 {
                     this.SetProcessPercent(100);
-                    this.labJc.Text = "检测完成";
+                    this.labJc.Invoke(new Action(() =>
+                    {
+                        labJc.Text = "检测完成";
+                    }));
                     Program.configEntity.IsJc = false;
                 }
             }
@@ -977,7 +982,10 @@ namespace JalteNor.Main
             BackgroundWorker backgroundWorker = new BackgroundWorker();
             backgroundWorker.DoWork += (s1, s2) =>
             {
-                labJc.Text = "检测中...";
+                this.labJc.Invoke(new Action(() =>
+                {
+                    labJc.Text = "检测中...";
+                }));
                 // Test and Retest both run the full check. Repair reruns Repaire on the rows left
                 // in ErrorLabelList.
                 switch (currentState)
@@ -1014,10 +1022,10 @@ namespace JalteNor.Main
             }
             else if (jclx == 1)
             {
-                // The caption decides the action. While it reads 取消检测, the phone session is closed
-                // (type 13) off the UI thread, and the button stays hidden until AppJcEnd restores
-                // it.
-                if (this.btnJc.Text == "取消检测")
+                // The caption decides btnJc's action. While it reads 取消检测, the phone session is
+                // closed (type 13) off the UI thread, and the button stays hidden until AppJcEnd
+                // restores it. btnFh goes back to the start page.
+                if (sender == this.btnJc && this.btnJc.Text == "取消检测")
                 {
                     this.btnJc.Visible = false;
                     BackgroundWorker backgroundWorker = new BackgroundWorker();

@@ -125,7 +125,7 @@ namespace JalteNor.Utilities
             // of the URL itself. Any exception ends in OpenIe.
             try
             {
-                RegistryKey key2 = Registry.ClassesRoot.OpenSubKey(@"http\shell\open\command\"); // 取出打开网页的默认浏览器
+                using RegistryKey key2 = Registry.ClassesRoot.OpenSubKey(@"http\shell\open\command\"); // 取出打开网页的默认浏览器
                 if (key2 != null)
                 {
                     // The command is expected to start with a quoted exe path. For "\"C:\b.exe\"

@@ -21,7 +21,7 @@ namespace JalteNor.Utilities
             bool flag = false;
             try
             {
-                X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                using X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                 // OpenExistingOnly makes a missing My store throw; this is logged, and false is
                 // returned.
                 store.Open(OpenFlags.ReadWrite | OpenFlags.OpenExistingOnly);

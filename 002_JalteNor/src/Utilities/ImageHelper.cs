@@ -13,7 +13,7 @@ namespace JalteNor.Utilities
             {
                 // Re-encodes the image from its extension: .gif as GIF, .png as PNG, anything else
                 // as JPEG.
-                Bitmap bmp = new Bitmap(imgpath);
+                using Bitmap bmp = new Bitmap(imgpath);
 
                 MemoryStream ms = new MemoryStream();
 

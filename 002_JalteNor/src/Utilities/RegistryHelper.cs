@@ -39,7 +39,7 @@ namespace JalteNor.Utilities
                     path = path.Replace("WOW6432NODE\\", "");
                     path = path.Replace("WOW6432Node\\", "");
                 }
-                var myReg = Reg.OpenSubKey(path);
+                using var myReg = Reg.OpenSubKey(path);
                 if (myReg != null)
                 {
                     if (myReg != null)
@@ -84,7 +84,7 @@ namespace JalteNor.Utilities
                             path = path.Replace("WOW6432NODE\\", "");
                             path = path.Replace("WOW6432Node\\", "");
                         }
-                        var myReg = Reg.OpenSubKey(path);
+                        using var myReg = Reg.OpenSubKey(path);
                         if (myReg != null)
                         {
                             bResult = true;
@@ -99,7 +99,7 @@ namespace JalteNor.Utilities
                             path = path.Replace("WOW6432NODE\\", "");
                             path = path.Replace("WOW6432Node\\", "");
                         }
-                        var myReg = Reg.OpenSubKey(path);
+                        using var myReg = Reg.OpenSubKey(path);
                         if (myReg != null)
                         {
                             bResult = true;
@@ -114,7 +114,7 @@ namespace JalteNor.Utilities
                             path = path.Replace("WOW6432NODE\\", "");
                             path = path.Replace("WOW6432Node\\", "");
                         }
-                        var myReg = Reg.OpenSubKey(path);
+                        using var myReg = Reg.OpenSubKey(path);
                         if (myReg != null)
                         {
                             bResult = true;
@@ -185,7 +185,7 @@ namespace JalteNor.Utilities
                     path = path.Replace("WOW6432NODE\\", "");
                     path = path.Replace("WOW6432Node\\", "");
                 }
-                var myReg = Reg.OpenSubKey(path);
+                using var myReg = Reg.OpenSubKey(path);
                 if (myReg != null)
                 {
                     bResult = true;
@@ -215,7 +215,7 @@ namespace JalteNor.Utilities
                     path = path.Replace("WOW6432NODE\\", "");
                     path = path.Replace("WOW6432Node\\", "");
                 }
-                var myReg = Reg.OpenSubKey(path);
+                using var myReg = Reg.OpenSubKey(path);
                 if (myReg != null)
                 {
                     bResult = true;
@@ -255,7 +255,7 @@ namespace JalteNor.Utilities
                     path = path.Replace("WOW6432NODE\\", "");
                     path = path.Replace("WOW6432Node\\", "");
                 }
-                var myReg = reg.OpenSubKey(path);
+                using var myReg = reg.OpenSubKey(path);
                 if (myReg != null)
                 {
                     return myReg.GetValue(name).ToString();
@@ -288,7 +288,7 @@ namespace JalteNor.Utilities
                     path = path.Replace("WOW6432NODE\\", "");
                     path = path.Replace("WOW6432Node\\", "");
                 }
-                var myReg = Reg.OpenSubKey(path);
+                using var myReg = Reg.OpenSubKey(path);
                 if (myReg != null)
                 {
                     // Ordinal comparison of the value's string form. A missing value throws and
@@ -324,7 +324,7 @@ namespace JalteNor.Utilities
                     path = path.Replace("WOW6432NODE\\", "");
                     path = path.Replace("WOW6432Node\\", "");
                 }
-                var myReg = Reg.OpenSubKey(path, true);
+                using var myReg = Reg.OpenSubKey(path, true);
                 if (myReg != null)
                 {
                     foreach (var item in lisName)
@@ -364,7 +364,7 @@ namespace JalteNor.Utilities
                     Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;   //HKEY_CURRENT_USER
                     // If ZoneMap is absent this is null, and the next call throws; the exception
                     // is logged and false is returned.
-                    Microsoft.Win32.RegistryKey internetKey = currentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\ZoneMap", true);
+                    using Microsoft.Win32.RegistryKey internetKey = currentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\ZoneMap", true);
                     string[] pondname = internetKey.GetSubKeyNames();
                     foreach (string s in pondname)
                     {
@@ -383,7 +383,7 @@ namespace JalteNor.Utilities
                     // The marker is created only after the registry rewrite. If anything fails
                     // before this line, no marker exists and the reset is tried again on the next
                     // call.
-                    System.IO.File.Create(System.Windows.Forms.Application.StartupPath + "\\ZoneMap2.ini");
+                    System.IO.File.Create(System.Windows.Forms.Application.StartupPath + "\\ZoneMap2.ini").Close();
                 }
             }
             catch (Exception ex)

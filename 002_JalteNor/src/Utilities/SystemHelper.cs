@@ -32,9 +32,9 @@ namespace JalteNor.Utilities
                 if (string.IsNullOrWhiteSpace(strAppPath) ||
                     string.IsNullOrWhiteSpace(strAppName))
                 {
-                    // This is caught and discarded below, like every failure in this method. An
-                    // empty argument therefore leaves the registry unchanged and gives the caller
-                    // no signal.
+                    // This is caught and logged below, like every failure in this method. An empty
+                    // argument therefore leaves the registry unchanged and gives the caller no
+                    // signal.
                     throw new Exception("应用程序路径或名称为空！");
                 }
                 // strAppPath is taken relative to the start-up folder, e.g. "a.exe" becomes
@@ -67,9 +67,9 @@ namespace JalteNor.Utilities
                 RK.Close();
                 localMachine.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogHelper.WriteLog("SetAutoRun", ex);
             }
         }
 
@@ -102,9 +102,8 @@ namespace JalteNor.Utilities
             }
             catch (Exception)
             {
-                // Any failure, such as a missing Run key leaving RegRun null, reports true rather
-                // than false.
-                return true;
+                // Any failure, such as a missing Run key leaving RegRun null, finds no entry.
+                return false;
             }
 
         }

@@ -24,8 +24,8 @@ namespace JalteNor.Utilities
                 IList<Model.InfoKeyModel> lstResult = new List<Model.InfoKeyModel>();
                 string sbSql = "SELECT * FROM Win32_PnPEntity where DeviceID LIKE 'USB%' ";
 
-                ManagementObjectSearcher mosDisks = new ManagementObjectSearcher(sbSql);
-                ManagementObjectCollection moc = mosDisks.Get();
+                using ManagementObjectSearcher mosDisks = new ManagementObjectSearcher(sbSql);
+                using ManagementObjectCollection moc = mosDisks.Get();
 
                 if (moc != null)
                 {

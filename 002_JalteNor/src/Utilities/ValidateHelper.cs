@@ -58,11 +58,11 @@ namespace JalteNor.Utilities
 						return true;
 					break;
 				case enumValidateType.Decimal:   				//浮点数
-					if (System.Text.RegularExpressions.Regex.IsMatch(_ValidateString, @"^(0|\d+)(.\d+)?$"))
+					if (System.Text.RegularExpressions.Regex.IsMatch(_ValidateString, @"^(0|\d+)(\.\d+)?$"))
 						return true;
 					break;
 				case enumValidateType.PostMunber:   				//邮编
-					if (System.Text.RegularExpressions.Regex.IsMatch(_ValidateString, @"^\d{6}"))
+					if (System.Text.RegularExpressions.Regex.IsMatch(_ValidateString, @"^\d{6}$"))
 						return true;
 					break;
 				case enumValidateType.EMail:   				//Email地址
@@ -71,7 +71,7 @@ namespace JalteNor.Utilities
 					break;
 
 				case enumValidateType.NegNumber: //数值
-					if (System.Text.RegularExpressions.Regex.IsMatch(_ValidateString, @"^[1-9]\d*$|^\d+.\d+$|^0$|^-\d+.\d+$|^-[1-9]\d*$"))
+					if (System.Text.RegularExpressions.Regex.IsMatch(_ValidateString, @"^[1-9]\d*$|^\d+\.\d+$|^0$|^-\d+\.\d+$|^-[1-9]\d*$"))
 						return true;
 					break;
 				case enumValidateType.Yzm6:    //6位纯数字
@@ -119,9 +119,9 @@ namespace JalteNor.Utilities
             // characters counts as its index in baseCode, and any other character counts as -1.
             int sum = factor.Select((p, i) => p * baseCode.IndexOf(code[i])).Sum();
             // The check index is (31 - sum mod 31) mod 31. A sum of 100 leaves 7, so n = 24 and
-            // the last character must be 'Q'.
+            // the last character must be 'Q'. A negative sum gives no index in baseCode.
             int n = sum % 31 == 0 ? 0 : 31 - sum % 31;
-            return baseCode[n] == code.Last();
+            return n < baseCode.Length && baseCode[n] == code.Last();
         }
 
 		/// <summary>

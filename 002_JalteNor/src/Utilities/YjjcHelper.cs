@@ -176,8 +176,15 @@ namespace JalteNor.Utilities
                     }
                     gg_path = gg_path.Replace("/","\\");
                     Hashtable hasReturn2 = InstallHelper.Install4MicrosoftWindowsInstaller(gg_path, "", ref strInfo);
-                    jcInfo.labJg.Text = "修复成功";
-                    jcInfo.labJg.ForeColor = Color.FromArgb(61, 189, 125);
+                    if ((int)hasReturn2["ExitCode"] != 0 && (int)hasReturn2["ExitCode"] != 3010)
+                    {
+                        jcInfo.labJg.Text = "安装异常";
+                    }
+                    else
+                    {
+                        jcInfo.labJg.Text = "修复成功";
+                        jcInfo.labJg.ForeColor = Color.FromArgb(61, 189, 125);
+                    }
                 }
                 else
                 {
@@ -444,8 +451,8 @@ namespace JalteNor.Utilities
                 {
                     if (item.Type == 0)
                     {
-                        Microsoft.Win32.RegistryKey registry2 = LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\RANGES", true);
-                        Microsoft.Win32.RegistryKey registry3 = registry2.CreateSubKey(item.Domain);
+                        using Microsoft.Win32.RegistryKey registry2 = LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\RANGES", true);
+                        using Microsoft.Win32.RegistryKey registry3 = registry2.CreateSubKey(item.Domain);
                         registry3.SetValue(":Range", item.Domain, Microsoft.Win32.RegistryValueKind.String);
                         registry3.SetValue(item.Protocol, 2, Microsoft.Win32.RegistryValueKind.DWord);
                         registry2.Close();
@@ -453,9 +460,9 @@ namespace JalteNor.Utilities
                     }
                     else
                     {
-                        Microsoft.Win32.RegistryKey registry2 = LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\Domains", true);
-                        Microsoft.Win32.RegistryKey registry3 = registry2.CreateSubKey(item.Domain);
-                        Microsoft.Win32.RegistryKey registry4 = registry3.CreateSubKey(item.TopName);
+                        using Microsoft.Win32.RegistryKey registry2 = LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\Domains", true);
+                        using Microsoft.Win32.RegistryKey registry3 = registry2.CreateSubKey(item.Domain);
+                        using Microsoft.Win32.RegistryKey registry4 = registry3.CreateSubKey(item.TopName);
                         registry4.SetValue(item.Protocol, 2, Microsoft.Win32.RegistryValueKind.DWord);
                         registry2.Close();
                         LocalMachine.Close();
