@@ -39,20 +39,11 @@ namespace JalteNor.Tests
             return (T)form.EndInvoke(call);
         }
 
-        /// <summary>A control of the form, or of the home tab (added to the form by MainForm_Load). USBJc brings panels
-        /// to the front from its own thread (MainForm turns the cross-thread check off), so a search that one of them
-        /// reorders under it is run again.</summary>
+        /// <summary>A control of the form, or of the home tab (added to the form by MainForm_Load).</summary>
         private Control Find(string name)
         {
-            try
-            {
-                Control[] found = form.Controls.Find(name, true);
-                return found.Length > 0 ? found[0] : form.uC_Home.Controls.Find(name, true)[0];
-            }
-            catch (InvalidOperationException)
-            {
-                return Find(name);
-            }
+            Control[] found = form.Controls.Find(name, true);
+            return found.Length > 0 ? found[0] : form.uC_Home.Controls.Find(name, true)[0];
         }
 
         private bool Front(string name)
