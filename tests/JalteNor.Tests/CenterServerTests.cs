@@ -26,11 +26,7 @@ namespace JalteNor.Tests
 
         public CenterServerFixture()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Server = new CenterServer(Path.Combine(Stubs, "Server", "data"), port, false);
+            Server = new CenterServer(Path.Combine(Stubs, "Server", "data"), FreePort(), false);
             Server.Start();
             Program.configEntity.ApiUrl = Server.BaseUrl;
             Program.configEntity.FileUrl = Server.FileUrl;
@@ -45,6 +41,15 @@ namespace JalteNor.Tests
         {
             SetAppSetting("ApiUrl", oldApiUrl);
             Server.Stop();
+        }
+
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         /// <summary>
@@ -118,10 +123,7 @@ namespace JalteNor.Tests
         public void EmptyReplyAndUnwrittenCacheGiveCode500()
         {
             // a server that answers every request with an empty body
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = CenterServerFixture.FreePort();
             HttpListener silent = new HttpListener();
             silent.Prefixes.Add("http://127.0.0.1:" + port + "/");
             silent.Start();
