@@ -53,7 +53,6 @@ namespace GGZYCryptLib
             }                
             else
             {
-                string basePath = $@"{Environment.GetFolderPath(Environment.SpecialFolder.SystemX86)}";
                 if (!File.Exists($@"{basePath}\{keyEntity.skfPath}"))
                 {
                     errMsg = keyEntity.skfPath + "文件不存在，请重新插拔ukey或联系CA公司处理";
@@ -144,8 +143,7 @@ namespace GGZYCryptLib
             string result = errMsg = "";
             try
             {
-                string currentVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-                return currentVersion;
+                return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
             catch (Exception ex)
             {
@@ -360,11 +358,9 @@ namespace GGZYCryptLib
             {
                 string JsonTxtPath = basePath + "\\ggzyRegex.json";
 
-                List<InfoRaModel> allRaInfoList=new List<InfoRaModel>();
-
                 string datastring = File.ReadAllText(JsonTxtPath);
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
-                allRaInfoList = serializer.Deserialize<List<InfoRaModel>>(datastring);
+                List<InfoRaModel> allRaInfoList = serializer.Deserialize<List<InfoRaModel>>(datastring);
                 string type = "";
                 if (nType == 144)
                 {
@@ -1206,8 +1202,6 @@ namespace GGZYCryptLib
                     return result;
                 }
 
-                SM4EncryptFile sm4EncryptFile = new SM4EncryptFile();
-
                 List<ENCRYPTED_KEY_DATA_ENVELOPE> ENCRYPTED_KEY_DATA_ENVELOPE_LIST = new List<ENCRYPTED_KEY_DATA_ENVELOPE>();
 
                 List<string> encryptFilesPath = new List<string>();
@@ -1235,38 +1229,36 @@ namespace GGZYCryptLib
 
                     FileEncEntity entity = new FileEncEntity();
                     entity.PublicKey = X509Helper.GetPublicKey(sCert);
-                    string esyKey = sm4key;
-                    entity.EncKey = CryptoHelper.EncEnvStr4BC(esyKey, sCert);
+                    entity.EncKey = CryptoHelper.EncEnvStr4BC(sm4key, sCert);
 
                     if (!string.IsNullOrEmpty(entity.PublicKey) && !string.IsNullOrEmpty(entity.EncKey))
                     {
-                        result = CryptoHelper.CreateXmlFile(item, sMiWenPath, entity, esyKey);
+                        result = CryptoHelper.CreateXmlFile(item, sMiWenPath, entity, sm4key);
                     }
                     if (!result)
                     {                        
                         break;
                     }
 
-                    EncryptBean sm4_2 = new EncryptBean();
-                    sm4_2.Password = sm4key;
-                    sm4_2.EncryptionAlgorithm = "01";
+                    EncryptBean encryptBean = new EncryptBean();
+                    encryptBean.Password = sm4key;
+                    encryptBean.EncryptionAlgorithm = "01";
 
                     FileInfo fname = new FileInfo(sMiWenPath);
-                    sm4_2.encryptFilePath = fname.FullName;
-                    encryptFilesPath.Add(sm4_2.encryptFilePath);
+                    encryptBean.EncryptFilePath = fname.FullName;
+                    encryptFilesPath.Add(encryptBean.EncryptFilePath);
 
-                    ENCRYPTED_KEY_DATA_ENVELOPE entity_2 = new ENCRYPTED_KEY_DATA_ENVELOPE();
-                    entity_2.SOURCE_FILE = fi.Name;
-                    entity_2.ENCRYPTED_FILE = fname.Name;
-                    entity_2.ENCRYPTION_CERT_SN = ENCRYPTION_CERT_SN;
-                    entity_2.CA_ORG_CODE = CA_ORG_CODE;
-                    entity_2.ENCRYPTED_KEY_DATA_ENVELOPE_ID = Guid.NewGuid().ToString().Replace("-", "");
-                    entity_2.SYMMETRIC_KEY_ALGORITHM = sm4_2.EncryptionAlgorithm;
-                    string tmp = SM2Utils.EnvelopData(sCert, sm4key);
-                    entity_2.PUBLIC_KEY_ALGORITHM = "00";
-                    entity_2.ENCRYPTION_KEY = tmp;
-                    entity_2.AWAITING_ENCRYPTION_FILE_HASH = SM3Utils.ComputeSM3(item);
-                    ENCRYPTED_KEY_DATA_ENVELOPE_LIST.Add(entity_2);
+                    ENCRYPTED_KEY_DATA_ENVELOPE keyDataEnvelope = new ENCRYPTED_KEY_DATA_ENVELOPE();
+                    keyDataEnvelope.SOURCE_FILE = fi.Name;
+                    keyDataEnvelope.ENCRYPTED_FILE = fname.Name;
+                    keyDataEnvelope.ENCRYPTION_CERT_SN = ENCRYPTION_CERT_SN;
+                    keyDataEnvelope.CA_ORG_CODE = CA_ORG_CODE;
+                    keyDataEnvelope.ENCRYPTED_KEY_DATA_ENVELOPE_ID = Guid.NewGuid().ToString().Replace("-", "");
+                    keyDataEnvelope.SYMMETRIC_KEY_ALGORITHM = encryptBean.EncryptionAlgorithm;
+                    keyDataEnvelope.PUBLIC_KEY_ALGORITHM = "00";
+                    keyDataEnvelope.ENCRYPTION_KEY = SM2Utils.EnvelopData(sCert, sm4key);
+                    keyDataEnvelope.AWAITING_ENCRYPTION_FILE_HASH = SM3Utils.ComputeSM3(item);
+                    ENCRYPTED_KEY_DATA_ENVELOPE_LIST.Add(keyDataEnvelope);
                 }
 
                 if (result)
@@ -1394,8 +1386,6 @@ namespace GGZYCryptLib
                     sIdCardHash = sIdCardHash.Substring(3, 64);
                 }
 
-                SM4EncryptFile sm4EncryptFile = new SM4EncryptFile();
-
                 List<ENCRYPTED_KEY_DATA_ENVELOPE> ENCRYPTED_KEY_DATA_ENVELOPE_LIST = new List<ENCRYPTED_KEY_DATA_ENVELOPE>();
 
                 List<string> encryptFilesPath = new List<string>();
@@ -1422,12 +1412,11 @@ namespace GGZYCryptLib
 
                     FileEncEntity entity = new FileEncEntity();
                     entity.PublicKey = X509Helper.GetPublicKey(sCert);
-                    string esyKey = sm4key;
-                    entity.EncKey = CryptoHelper.EncEnvStr4BC(esyKey, sCert);
+                    entity.EncKey = CryptoHelper.EncEnvStr4BC(sm4key, sCert);
 
                     if (!string.IsNullOrEmpty(entity.PublicKey) && !string.IsNullOrEmpty(entity.EncKey))
                     {
-                        result = CryptoHelper.CreateXmlFile(item, sMiWenPath, entity, esyKey);
+                        result = CryptoHelper.CreateXmlFile(item, sMiWenPath, entity, sm4key);
                     }
 
                     if (!result)
@@ -1435,26 +1424,25 @@ namespace GGZYCryptLib
                         break;
                     }
 
-                    EncryptBean sm4_2 = new EncryptBean();
-                    sm4_2.Password = sm4key;
-                    sm4_2.EncryptionAlgorithm = "01";
+                    EncryptBean encryptBean = new EncryptBean();
+                    encryptBean.Password = sm4key;
+                    encryptBean.EncryptionAlgorithm = "01";
 
                     FileInfo fname = new FileInfo(sMiWenPath);
-                    sm4_2.encryptFilePath = fname.FullName;
-                    encryptFilesPath.Add(sm4_2.encryptFilePath);
+                    encryptBean.EncryptFilePath = fname.FullName;
+                    encryptFilesPath.Add(encryptBean.EncryptFilePath);
 
-                    ENCRYPTED_KEY_DATA_ENVELOPE entity_2 = new ENCRYPTED_KEY_DATA_ENVELOPE();
-                    entity_2.SOURCE_FILE = fi.Name;
-                    entity_2.ENCRYPTED_FILE = fname.Name;
-                    entity_2.ENCRYPTION_CERT_SN = ENCRYPTION_CERT_SN;
-                    entity_2.CA_ORG_CODE = CA_ORG_CODE;
-                    entity_2.ENCRYPTED_KEY_DATA_ENVELOPE_ID = Guid.NewGuid().ToString().Replace("-", "");
-                    entity_2.SYMMETRIC_KEY_ALGORITHM = sm4_2.EncryptionAlgorithm;
-                    string tmp = SM2Utils.EnvelopData(sCert, sm4key);
-                    entity_2.PUBLIC_KEY_ALGORITHM = "00";
-                    entity_2.ENCRYPTION_KEY = tmp;
-                    entity_2.AWAITING_ENCRYPTION_FILE_HASH = SM3Utils.ComputeSM3(item);
-                    ENCRYPTED_KEY_DATA_ENVELOPE_LIST.Add(entity_2);
+                    ENCRYPTED_KEY_DATA_ENVELOPE keyDataEnvelope = new ENCRYPTED_KEY_DATA_ENVELOPE();
+                    keyDataEnvelope.SOURCE_FILE = fi.Name;
+                    keyDataEnvelope.ENCRYPTED_FILE = fname.Name;
+                    keyDataEnvelope.ENCRYPTION_CERT_SN = ENCRYPTION_CERT_SN;
+                    keyDataEnvelope.CA_ORG_CODE = CA_ORG_CODE;
+                    keyDataEnvelope.ENCRYPTED_KEY_DATA_ENVELOPE_ID = Guid.NewGuid().ToString().Replace("-", "");
+                    keyDataEnvelope.SYMMETRIC_KEY_ALGORITHM = encryptBean.EncryptionAlgorithm;
+                    keyDataEnvelope.PUBLIC_KEY_ALGORITHM = "00";
+                    keyDataEnvelope.ENCRYPTION_KEY = SM2Utils.EnvelopData(sCert, sm4key);
+                    keyDataEnvelope.AWAITING_ENCRYPTION_FILE_HASH = SM3Utils.ComputeSM3(item);
+                    ENCRYPTED_KEY_DATA_ENVELOPE_LIST.Add(keyDataEnvelope);
                 }
 
                 if (result)
@@ -1488,7 +1476,7 @@ namespace GGZYCryptLib
             catch (Exception ex)
             {
                 errMsg = ex.Message;
-                LogHelper.ShowMsg("CAShare_EncryptFile:" + ex.Message);
+                LogHelper.ShowMsg("CAShare_EncryptFileEx:" + ex.Message);
                 result = false;
             }
             return result;
@@ -1610,26 +1598,25 @@ namespace GGZYCryptLib
                         break;
                     }
 
-                    EncryptBean sm4_2 = new EncryptBean();
-                    sm4_2.Password = sm4key;
-                    sm4_2.EncryptionAlgorithm = "01";
+                    EncryptBean encryptBean = new EncryptBean();
+                    encryptBean.Password = sm4key;
+                    encryptBean.EncryptionAlgorithm = "01";
 
                     FileInfo fname = new FileInfo(sMiWenPath);
-                    sm4_2.encryptFilePath = fname.FullName;
-                    encryptFilesPath.Add(sm4_2.encryptFilePath);
+                    encryptBean.EncryptFilePath = fname.FullName;
+                    encryptFilesPath.Add(encryptBean.EncryptFilePath);
 
-                    ENCRYPTED_KEY_DATA_ENVELOPE entity_2 = new ENCRYPTED_KEY_DATA_ENVELOPE();
-                    entity_2.SOURCE_FILE = fi.Name;
-                    entity_2.ENCRYPTED_FILE = fname.Name;
-                    entity_2.ENCRYPTION_CERT_SN = ENCRYPTION_CERT_SN;
-                    entity_2.CA_ORG_CODE = CA_ORG_CODE;
-                    entity_2.ENCRYPTED_KEY_DATA_ENVELOPE_ID = Guid.NewGuid().ToString().Replace("-", "");
-                    entity_2.SYMMETRIC_KEY_ALGORITHM = sm4_2.EncryptionAlgorithm;
-                    string tmp = SM2Utils.EnvelopData(sCert, sm4key);
-                    entity_2.PUBLIC_KEY_ALGORITHM = "00";
-                    entity_2.ENCRYPTION_KEY = tmp;
-                    entity_2.AWAITING_ENCRYPTION_FILE_HASH = SM3Utils.ComputeSM3(item);
-                    ENCRYPTED_KEY_DATA_ENVELOPE_LIST.Add(entity_2);
+                    ENCRYPTED_KEY_DATA_ENVELOPE keyDataEnvelope = new ENCRYPTED_KEY_DATA_ENVELOPE();
+                    keyDataEnvelope.SOURCE_FILE = fi.Name;
+                    keyDataEnvelope.ENCRYPTED_FILE = fname.Name;
+                    keyDataEnvelope.ENCRYPTION_CERT_SN = ENCRYPTION_CERT_SN;
+                    keyDataEnvelope.CA_ORG_CODE = CA_ORG_CODE;
+                    keyDataEnvelope.ENCRYPTED_KEY_DATA_ENVELOPE_ID = Guid.NewGuid().ToString().Replace("-", "");
+                    keyDataEnvelope.SYMMETRIC_KEY_ALGORITHM = encryptBean.EncryptionAlgorithm;
+                    keyDataEnvelope.PUBLIC_KEY_ALGORITHM = "00";
+                    keyDataEnvelope.ENCRYPTION_KEY = SM2Utils.EnvelopData(sCert, sm4key);
+                    keyDataEnvelope.AWAITING_ENCRYPTION_FILE_HASH = SM3Utils.ComputeSM3(item);
+                    ENCRYPTED_KEY_DATA_ENVELOPE_LIST.Add(keyDataEnvelope);
                 }
 
                 if (result)
@@ -1735,26 +1722,25 @@ namespace GGZYCryptLib
                         break;
                     }
 
-                    EncryptBean sm4_2 = new EncryptBean();
-                    sm4_2.Password = sm4key;
-                    sm4_2.EncryptionAlgorithm = "01";
+                    EncryptBean encryptBean = new EncryptBean();
+                    encryptBean.Password = sm4key;
+                    encryptBean.EncryptionAlgorithm = "01";
 
                     FileInfo fname = new FileInfo(sMiWenPath);
-                    sm4_2.encryptFilePath = fname.FullName;
-                    encryptFilesPath.Add(sm4_2.encryptFilePath);
+                    encryptBean.EncryptFilePath = fname.FullName;
+                    encryptFilesPath.Add(encryptBean.EncryptFilePath);
 
-                    ENCRYPTED_KEY_DATA_ENVELOPE entity_2 = new ENCRYPTED_KEY_DATA_ENVELOPE();
-                    entity_2.SOURCE_FILE = fi.Name;
-                    entity_2.ENCRYPTED_FILE = fname.Name;
-                    entity_2.ENCRYPTION_CERT_SN = ENCRYPTION_CERT_SN;
-                    entity_2.CA_ORG_CODE = sOrgCode;
-                    entity_2.ENCRYPTED_KEY_DATA_ENVELOPE_ID = Guid.NewGuid().ToString().Replace("-", "");
-                    entity_2.SYMMETRIC_KEY_ALGORITHM = sm4_2.EncryptionAlgorithm;
-                    string tmp = SM2Utils.EnvelopData(sCert, sm4key);
-                    entity_2.PUBLIC_KEY_ALGORITHM = "00";
-                    entity_2.ENCRYPTION_KEY = tmp;
-                    entity_2.AWAITING_ENCRYPTION_FILE_HASH = SM3Utils.ComputeSM3(item);
-                    ENCRYPTED_KEY_DATA_ENVELOPE_LIST.Add(entity_2);
+                    ENCRYPTED_KEY_DATA_ENVELOPE keyDataEnvelope = new ENCRYPTED_KEY_DATA_ENVELOPE();
+                    keyDataEnvelope.SOURCE_FILE = fi.Name;
+                    keyDataEnvelope.ENCRYPTED_FILE = fname.Name;
+                    keyDataEnvelope.ENCRYPTION_CERT_SN = ENCRYPTION_CERT_SN;
+                    keyDataEnvelope.CA_ORG_CODE = sOrgCode;
+                    keyDataEnvelope.ENCRYPTED_KEY_DATA_ENVELOPE_ID = Guid.NewGuid().ToString().Replace("-", "");
+                    keyDataEnvelope.SYMMETRIC_KEY_ALGORITHM = encryptBean.EncryptionAlgorithm;
+                    keyDataEnvelope.PUBLIC_KEY_ALGORITHM = "00";
+                    keyDataEnvelope.ENCRYPTION_KEY = SM2Utils.EnvelopData(sCert, sm4key);
+                    keyDataEnvelope.AWAITING_ENCRYPTION_FILE_HASH = SM3Utils.ComputeSM3(item);
+                    ENCRYPTED_KEY_DATA_ENVELOPE_LIST.Add(keyDataEnvelope);
                 }
 
                 if (result)
@@ -1788,7 +1774,7 @@ namespace GGZYCryptLib
             catch (Exception ex)
             {
                 errMsg = ex.Message;
-                LogHelper.ShowMsg("CAShare_EncryptFile:" + ex.Message);
+                LogHelper.ShowMsg("CAShare_EncryptFile2:" + ex.Message);
             }
             return result;
         }
@@ -1863,7 +1849,7 @@ namespace GGZYCryptLib
 
 
                 int head = 827606834;
-                byte[] head1 = BitConverter.GetBytes(head);
+                byte[] headBytes = BitConverter.GetBytes(head);
 
                 string esyKey = SM4KeyUtils.SM4KeyGenerator();
                 byte[] esyKeyByte = Encoding.Default.GetBytes(esyKey);
@@ -1876,30 +1862,30 @@ namespace GGZYCryptLib
                     int bufferSize = 81920;//80k
                 using (FileStream fsw = new FileStream(sDstFileName, FileMode.OpenOrCreate, FileAccess.Write))
                 {
-                    fsw.Write(head1, 0, head1.Length);
+                    fsw.Write(headBytes, 0, headBytes.Length);
                     fsw.Write(esyKeyPkcs7Len, 0, esyKeyPkcs7Len.Length);
                     fsw.Write(esyKeyPkcs7Byte, 0, esyKeyPkcs7Byte.Length);
-                    fsw.Write(head1, 0, head1.Length);
-                    fsw.Write(head1, 0, head1.Length);
+                    fsw.Write(headBytes, 0, headBytes.Length);
+                    fsw.Write(headBytes, 0, headBytes.Length);
                     using (FileStream fsr = new FileStream(sSrcFileName, FileMode.Open, FileAccess.Read,FileShare.None))
                     {                        
                         
-                        int flen2 = (int)fsr.Length;
+                        int fileLength = (int)fsr.Length;
                         int readLength = 0;
-                        while (readLength < flen2)
+                        while (readLength < fileLength)
                         {
                             int tmpBufferSize = bufferSize;
-                            if (flen2 - readLength < bufferSize)
+                            if (fileLength - readLength < bufferSize)
                             {
-                                tmpBufferSize = flen2 - readLength;
+                                tmpBufferSize = fileLength - readLength;
                             }    
                             byte[] fbytes = new byte[tmpBufferSize];
                             fsr.Read(fbytes, 0, fbytes.Length);
-                            byte[] encfileBtes = SMCrypto.Sm4Encrypt(fbytes, esyKeyByte, SMCrypto.ivBytes);
+                            byte[] encFileBytes = SMCrypto.Sm4Encrypt(fbytes, esyKeyByte, SMCrypto.ivBytes);
 
-                            byte[] encfileBtesLen = BitConverter.GetBytes(encfileBtes.Length);
-                            fsw.Write(encfileBtesLen, 0, encfileBtesLen.Length);
-                            fsw.Write(encfileBtes, 0, encfileBtes.Length);
+                            byte[] encFileBytesLen = BitConverter.GetBytes(encFileBytes.Length);
+                            fsw.Write(encFileBytesLen, 0, encFileBytesLen.Length);
+                            fsw.Write(encFileBytes, 0, encFileBytes.Length);
                             readLength += bufferSize;
                         }
 
@@ -1913,7 +1899,7 @@ namespace GGZYCryptLib
             catch (Exception ex)
             {
                 errMsg = ex.Message;
-                LogHelper.ShowMsg("GGZY_EncryptFileYC:" + ex.Message);
+                LogHelper.ShowMsg("GGZY_EncryptFile2:" + ex.Message);
             }
             return result;
         }
@@ -1949,12 +1935,12 @@ namespace GGZYCryptLib
                 fileStream = File.OpenRead(sSrcFileName);
                 binaryReader = new BinaryReader(fileStream);
                 int headLength = 4;
-                int head_32;
+                int headValue;
 
-                byte[] head_8 = new byte[headLength];
-                binaryReader.Read(head_8, 0, headLength);
-                head_32 = BitConverter.ToInt32(head_8, 0);
-                if (head_32 != head)
+                byte[] buffer = new byte[headLength];
+                binaryReader.Read(buffer, 0, headLength);
+                headValue = BitConverter.ToInt32(buffer, 0);
+                if (headValue != head)
                 {
                     errMsg = "文件格式错误";
                     LogHelper.ShowMsg(errMsg);
@@ -1962,8 +1948,8 @@ namespace GGZYCryptLib
                 }
 
 
-                binaryReader.Read(head_8, 0, headLength);
-                int esyKeyPkcsLen = BitConverter.ToInt32(head_8, 0);
+                binaryReader.Read(buffer, 0, headLength);
+                int esyKeyPkcsLen = BitConverter.ToInt32(buffer, 0);
                 if (esyKeyPkcsLen < 0 || esyKeyPkcsLen > fileStream.Length - fileStream.Position)
                 {
                     errMsg = "文件格式错误";
@@ -1974,17 +1960,17 @@ namespace GGZYCryptLib
                 binaryReader.Read(esyKeyPkcs, 0, esyKeyPkcsLen);
                 string tmpEsyKeyPkcs = Convert.ToBase64String(esyKeyPkcs);
 
-                binaryReader.Read(head_8, 0, headLength);
-                head_32 = BitConverter.ToInt32(head_8, 0);
-                if (head_32 != head)
+                binaryReader.Read(buffer, 0, headLength);
+                headValue = BitConverter.ToInt32(buffer, 0);
+                if (headValue != head)
                 {
                     errMsg = "文件格式错误";
                     LogHelper.ShowMsg(errMsg);
                     return result;
                 }
-                binaryReader.Read(head_8, 0, headLength);
-                head_32 = BitConverter.ToInt32(head_8, 0);
-                if (head_32 != head)
+                binaryReader.Read(buffer, 0, headLength);
+                headValue = BitConverter.ToInt32(buffer, 0);
+                if (headValue != head)
                 {
                     errMsg = "文件格式错误";
                     LogHelper.ShowMsg(errMsg);
@@ -2020,20 +2006,20 @@ namespace GGZYCryptLib
                     int tmpWriteBufferSize = 0;
                     while (tmpWriteBufferSize < remainFileLength)
                     {
-                        binaryReader.Read(head_8, 0, headLength);
-                        readValueLength = BitConverter.ToInt32(head_8, 0);
+                        binaryReader.Read(buffer, 0, headLength);
+                        readValueLength = BitConverter.ToInt32(buffer, 0);
                         if (readValueLength < 0 || readValueLength > fileStream.Length - fileStream.Position)
                         {
                             errMsg = "文件格式错误";
                             LogHelper.ShowMsg(errMsg);
                             return result;
                         }
-                        byte[] encfileBtes = new byte[readValueLength];
-                        binaryReader.Read(encfileBtes, 0, readValueLength);
+                        byte[] encFileBytes = new byte[readValueLength];
+                        binaryReader.Read(encFileBytes, 0, readValueLength);
 
 
-                        byte[] decfileBtes = SMCrypto.Sm4Decrypt(encfileBtes, key);
-                        fsw.Write(decfileBtes, 0, decfileBtes.Length);
+                        byte[] decFileBytes = SMCrypto.Sm4Decrypt(encFileBytes, key);
+                        fsw.Write(decFileBytes, 0, decFileBytes.Length);
 
                         tmpWriteBufferSize = tmpWriteBufferSize + headLength + readValueLength;
                     }
@@ -2047,7 +2033,7 @@ namespace GGZYCryptLib
             catch (Exception ex)
             {
                 errMsg = ex.Message;
-                LogHelper.ShowMsg("GGZY_DecryptFileYC:" + ex.Message);
+                LogHelper.ShowMsg("GGZY_DecryptFile2:" + ex.Message);
             }
             finally
             {

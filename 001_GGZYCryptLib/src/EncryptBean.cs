@@ -7,6 +7,6 @@ namespace GGZYCryptLib
     {
         public string Password { get; set; }
         public string EncryptionAlgorithm { get; set; }
-        public string encryptFilePath { get; set; }
+        public string EncryptFilePath { get; set; }
     }
 }
