@@ -27,4 +27,4 @@ if [ -z "$CERT" ]; then
 	CERT=$OUT/$KEY.enc.cer
 	openssl pkcs12 -in "$TOKENS/$KEY.enc.p12" -passin pass:123456 -nokeys -clcerts | openssl x509 -outform DER -out "$CERT"
 fi
-JALTENOR_DEVICES=$OUT/devices.json MONO_IOMAP=all exec mono "$ROOT"/001_GGZYCryptLib/Example/bin/Debug/net48/CryptApiExample.exe "$2" "$CERT" 123456
+JALTENOR_DEVICES=$OUT/devices.json MONO_IOMAP=all exec mono "$ROOT"/GGZYCryptLib/Example/bin/Debug/net48/CryptApiExample.exe "$2" "$CERT" 123456
