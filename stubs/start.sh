@@ -33,4 +33,4 @@ if ! curl -s -o /dev/null http://127.0.0.1:8091/; then
 		sleep 0.2
 	done
 fi
-JALTENOR_DEVICES=$DEVICES MONO_IOMAP=all mono "$ROOT/002_JalteNor/bin/Debug/net48/JalteNor.exe"
+JALTENOR_DEVICES=$DEVICES MONO_IOMAP=all mono "$ROOT/JalteNor/bin/Debug/net48/JalteNor.exe"
