@@ -54,10 +54,10 @@ namespace JalteNor.Utilities
         {
             try
             {
-                Hashtable bodyPartam = new Hashtable();
-                bodyPartam.Add("type", type);
-                bodyPartam.Add("data", data);
-                string jsonStr = JsonConvert.SerializeObject(bodyPartam);
+                Hashtable bodyParam = new Hashtable();
+                bodyParam.Add("type", type);
+                bodyParam.Add("data", data);
+                string jsonStr = JsonConvert.SerializeObject(bodyParam);
                 string Sign = HMACSHA1Text(jsonStr, appsecret);
                 string retstr = HttpWebJHHelper.GetReqData("/dev-api/app/qrcode/create", jsonStr, "post", appkeyid, Sign);
                 RetEntity<AppQrModel> retEntity = JsonConvert.DeserializeObject<RetEntity<AppQrModel>>(retstr);

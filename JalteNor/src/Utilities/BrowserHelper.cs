@@ -226,7 +226,7 @@ namespace JalteNor.Utilities
                  var fileName = Path.GetFileName(Process.GetCurrentProcess().MainModule.FileName);
 
                  // Versions outside 7–11 map to 11000.
-                 var val = GeoEmulationModee(ieVersion);
+                 var val = GetEmulationMode(ieVersion);
                  // Values are keyed by this exe's file name under HKCU, so no elevation is needed.
                  // The settings take effect on the next process start.
                  string regPath = @"HKEY_CURRENT_USER\Software\Microsoft\Internet Explorer\Main\FeatureControl\";
@@ -277,7 +277,7 @@ namespace JalteNor.Utilities
         /// Maps an IE major version to its FEATURE_BROWSER_EMULATION DWORD. For example, 9 gives
         /// 9000, and any other number gives 11000.
         /// </summary>
-        public static uint GeoEmulationModee(int browserVersion)
+        public static uint GetEmulationMode(int browserVersion)
         {
             uint val = 11000;
             switch (browserVersion)

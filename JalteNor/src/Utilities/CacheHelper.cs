@@ -20,10 +20,10 @@ namespace JalteNor.Utilities
         {
             try
             {
-                string progaramFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+                string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
                 // Paths written under the fixed x86 folder are rewritten to this machine's actual
                 // x86 Program Files folder.
-                res = res.Replace("C:\\Program Files (x86)", progaramFiles);
+                res = res.Replace("C:\\Program Files (x86)", programFiles);
                 // This creates the parent directory on first write.
                 string pa = Path.GetDirectoryName(path);
                 if (!Directory.Exists(pa))

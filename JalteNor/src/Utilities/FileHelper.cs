@@ -104,8 +104,7 @@ namespace JalteNor.Utilities
                 if (!string.IsNullOrEmpty(fileInfoEntity.fileHash))
                 {
                     ///description MD5
-                    String fileMD5 = "";//定义字符串变量
-                    fileMD5 = FileHelper.ComputeMD5(filePath);//计算一个文件的MD5值
+                    String fileMD5 = FileHelper.ComputeMD5(filePath);//计算一个文件的MD5值
                     if (fileMD5 != fileInfoEntity.fileHash.ToLower()) //与数据库里的md5值作比较
                     {
                         return false;
@@ -127,7 +126,7 @@ namespace JalteNor.Utilities
         public static string ComputeMD5(string fileName)
         {
             // Returns "" for a missing file; otherwise 32 lowercase hex characters.
-            string file = string.Empty;
+            string hash = string.Empty;
 
             if (File.Exists(fileName))
             {
@@ -142,11 +141,11 @@ namespace JalteNor.Utilities
                     {
                         sb.Append(fileMD5[i].ToString("x2"));
                     }
-                    file = sb.ToString();
+                    hash = sb.ToString();
                 }
             }
 
-            return file;
+            return hash;
         }
 
     }

@@ -42,8 +42,7 @@ namespace JalteNor.Utilities
                         reqStream.Close();
                     }
                 }
-                Stream responseStream = reqst.GetResponse().GetResponseStream();
-                return responseStream;
+                return reqst.GetResponse().GetResponseStream();
             }
             catch (Exception ex)
             {
@@ -68,7 +67,7 @@ namespace JalteNor.Utilities
                 // A URL that does not start with "http" is treated as relative and prefixed with
                 // the ApiUrl setting.
                 if (!url.StartsWith("http"))
-                {//当不是绝对路径的时候加上①api绝对路径
+                {//当不是绝对路径的时候加上api绝对路径
                     url = ConfigHelper.GetConfigValue("ApiUrl") + url;
                 }
                 var responseStream = GetReqStream(url, param, reqMethod, token);

@@ -41,8 +41,7 @@ namespace JalteNor.Utilities
                         reqStream.Close();
                     }
                 }
-                Stream responseStream = reqst.GetResponse().GetResponseStream();
-                return responseStream;
+                return reqst.GetResponse().GetResponseStream();
             }
             catch (Exception ex)
             {
@@ -65,7 +64,7 @@ namespace JalteNor.Utilities
             try
             {
                 if (!url.StartsWith("http"))
-                {//当不是绝对路径的时候加上①api绝对路径
+                {//当不是绝对路径的时候加上api绝对路径
                     url = ConfigHelper.GetConfigValue("ApiUrl") + url;
                 }
                 var responseStream = GetReqStream(url, param, reqMethod, appkeyid, signature);

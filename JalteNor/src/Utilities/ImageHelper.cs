@@ -19,12 +19,12 @@ namespace JalteNor.Utilities
 
                 // A path with no '.' makes LastIndexOf return -1, so Substring throws and "" is
                 // returned.
-                string aa = imgpath.Substring(imgpath.LastIndexOf('.'), imgpath.Length - imgpath.LastIndexOf('.')).ToLower();
-                if (aa.IndexOf("gif") > -1)
+                string extension = imgpath.Substring(imgpath.LastIndexOf('.'), imgpath.Length - imgpath.LastIndexOf('.')).ToLower();
+                if (extension.IndexOf("gif") > -1)
                 {
                     bmp.Save(ms, ImageFormat.Gif);
                 }
-                else if (aa.IndexOf("png") > -1)
+                else if (extension.IndexOf("png") > -1)
                 {
                     bmp.Save(ms, ImageFormat.Png);
                 }
@@ -38,8 +38,7 @@ namespace JalteNor.Utilities
                 // This reads the whole buffer back after rewinding to position 0.
                 ms.Read(arr, 0, (int)ms.Length);
                 ms.Close();
-                string strbaser64 = Convert.ToBase64String(arr);
-                return strbaser64;
+                return Convert.ToBase64String(arr);
             }
             catch (Exception ex)
             {

@@ -103,14 +103,14 @@ namespace JalteNor.Utilities
             GC.SuppressFinalize(this);
         }
 
-        protected void Dispose(bool Diposing)
+        protected void Dispose(bool disposing)
         {
             // Repeated Dispose calls release the library only once.
             if (!this.IsDisposed)
             {
                 // FreeLibrary runs only on an explicit Dispose call. The finalizer path just marks
                 // the object disposed.
-                if (Diposing)
+                if (disposing)
                 {
                     // No Managed resource
                     FreeLibrary(libr);

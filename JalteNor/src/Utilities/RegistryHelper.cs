@@ -74,8 +74,7 @@ namespace JalteNor.Utilities
                     // The hive name may appear anywhere in the path, and only the prefix with a
                     // trailing backslash is removed. A path naming none of the three hives returns
                     // false.
-                    var RegInit = path.IndexOf("HKEY_LOCAL_MACHINE");
-                    if (RegInit > -1)
+                    if (path.IndexOf("HKEY_LOCAL_MACHINE") > -1)
                     {
                         path = path.Replace("HKEY_LOCAL_MACHINE\\", "");
                         var Reg = Microsoft.Win32.Registry.LocalMachine;
@@ -365,8 +364,7 @@ namespace JalteNor.Utilities
                     // If ZoneMap is absent this is null, and the next call throws; the exception
                     // is logged and false is returned.
                     using Microsoft.Win32.RegistryKey internetKey = currentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\ZoneMap", true);
-                    string[] pondname = internetKey.GetSubKeyNames();
-                    foreach (string s in pondname)
+                    foreach (string s in internetKey.GetSubKeyNames())
                     {
                         // The match ignores case, so Domains and Ranges are deleted with all their
                         // entries whatever their casing. Both are recreated empty below.
@@ -397,26 +395,26 @@ namespace JalteNor.Utilities
         public static bool ModifyCurrentUserRegistryKey(string registerPath, string key, string value)
         {
             Microsoft.Win32.RegistryKey registryCurrentUser = null;
-            Microsoft.Win32.RegistryKey registryScrollAction = null;
+            Microsoft.Win32.RegistryKey subKey = null;
             try
             {
                 registryCurrentUser = Microsoft.Win32.Registry.CurrentUser;
                 // The key is created when absent, so the write also works when the path does not
                 // exist yet.
-                registryScrollAction = GetSubKey(registryCurrentUser, registerPath);
-                if (registryScrollAction != null)
+                subKey = GetSubKey(registryCurrentUser, registerPath);
+                if (subKey != null)
                 {
                     // With DWord, SetValue converts the string to a 32-bit integer. A non-numeric
                     // value throws, and false is returned.
-                    registryScrollAction.SetValue(key, value, Microsoft.Win32.RegistryValueKind.DWord);
-                    registryScrollAction.Close();
-                    registryScrollAction.Dispose();
+                    subKey.SetValue(key, value, Microsoft.Win32.RegistryValueKind.DWord);
+                    subKey.Close();
+                    subKey.Dispose();
                 }
             }
             catch (Exception)
             {
-                registryScrollAction?.Close();
-                registryScrollAction?.Dispose();
+                subKey?.Close();
+                subKey?.Dispose();
                 return false;
             }
             registryCurrentUser?.Close();

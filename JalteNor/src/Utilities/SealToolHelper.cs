@@ -24,7 +24,7 @@ namespace JalteNor.Utilities
         /// <returns></returns>
         public bool GGZY_IsExist(string dllPath)
         {
-            bool bReslut = false;
+            bool bResult = false;
             try
             {
                 using (notHostdll = new NotHostingDLLHandler(dllPath))
@@ -32,7 +32,7 @@ namespace JalteNor.Utilities
                     // The export is looked up by name and cast to the delegate of the same name,
                     // whose signature must match the native function.
                     IsExist isExist = (IsExist)notHostdll.Invoke("IsExist", typeof(IsExist));
-                    bReslut = isExist();
+                    bResult = isExist();
                 }
             }
             catch (Exception ex)
@@ -42,7 +42,7 @@ namespace JalteNor.Utilities
                 LogHelper.WriteLog("GGZY_IsExist", ex.Message);
             }
 
-            return bReslut;
+            return bResult;
         }
 
         /// <summary>
@@ -89,14 +89,14 @@ namespace JalteNor.Utilities
         /// <returns></returns>
         public int GGZY_GetErrorCode(string dllPath)
         {
-            int reslut = 0;
+            int result = 0;
             using (notHostdll = new NotHostingDLLHandler(dllPath))
             {
                 GetErrorCode getErrorCode = (GetErrorCode)notHostdll.Invoke("GetErrorCode", typeof(GetErrorCode));
-                reslut = getErrorCode();
+                result = getErrorCode();
             }
 
-            return reslut;
+            return result;
         }
 
         internal delegate int GetErrorCode();

@@ -31,17 +31,16 @@ namespace JalteNor.Utilities
                 {
                     foreach (ManagementObject mo in moc)
                     {
-                        string strDID = mo["PNPDeviceID"].ToString();
-                        string strDID2 = mo["PNPDeviceID"].ToString().ToLower();
-                        if (strDID2.IndexOf("usb") > -1 && strDID2.IndexOf("vid_") > -1 && strDID2.IndexOf("pid_") > -1)
+                        string deviceId = mo["PNPDeviceID"].ToString().ToLower();
+                        if (deviceId.IndexOf("usb") > -1 && deviceId.IndexOf("vid_") > -1 && deviceId.IndexOf("pid_") > -1)
                         {
-                            var vidIndex = strDID2.IndexOf("vid_");
-                            var pidIndex = strDID2.IndexOf("pid_");
+                            var vidIndex = deviceId.IndexOf("vid_");
+                            var pidIndex = deviceId.IndexOf("pid_");
                             // Takes the four characters after each tag, e.g.
                             // "USB\VID_1234&PID_ABCD\5" gives vid "1234" and pid "ABCD" after
                             // ToUpper. Fewer than four remaining throws and yields code "500".
-                            string vid = strDID2.Substring(vidIndex + 4, 4);
-                            string pid = strDID2.Substring(pidIndex + 4, 4);
+                            string vid = deviceId.Substring(vidIndex + 4, 4);
+                            string pid = deviceId.Substring(pidIndex + 4, 4);
                             InfoKeyModel info = new InfoKeyModel();
 
                             info.vid = vid.ToUpper();
@@ -117,8 +116,7 @@ namespace JalteNor.Utilities
 
         public static USBControllerDevice[] WhoUSBControllerDevice(EventArrivedEventArgs e)
         {
-            object o = e.NewEvent["TargetInstance"];
-            ManagementBaseObject mbo = o as ManagementBaseObject;
+            ManagementBaseObject mbo = e.NewEvent["TargetInstance"] as ManagementBaseObject;
             if (mbo != null && mbo.ClassPath.ClassName == "Win32_USBControllerDevice")
             {
                 // Antecedent and Dependent are WMI object paths. Quotes are removed and the text

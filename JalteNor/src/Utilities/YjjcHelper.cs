@@ -171,12 +171,12 @@ namespace JalteNor.Utilities
                         //修复
                         string exepath = item.setup.Replace("\\", "/");
                         string guId = exepath.Substring(exepath.LastIndexOf("/") + 1);
-                        Hashtable hasReturn = InstallHelper.Uninstall4MicrosoftWindowsInstaller("", guId, ref strInfo);
+                        InstallHelper.Uninstall4MicrosoftWindowsInstaller("", guId, ref strInfo);
                         System.Threading.Thread.Sleep(1000);
                     }
                     gg_path = gg_path.Replace("/","\\");
-                    Hashtable hasReturn2 = InstallHelper.Install4MicrosoftWindowsInstaller(gg_path, "", ref strInfo);
-                    if ((int)hasReturn2["ExitCode"] != 0 && (int)hasReturn2["ExitCode"] != 3010)
+                    Hashtable hasReturn = InstallHelper.Install4MicrosoftWindowsInstaller(gg_path, "", ref strInfo);
+                    if ((int)hasReturn["ExitCode"] != 0 && (int)hasReturn["ExitCode"] != 3010)
                     {
                         jcInfo.labJg.Text = "安装异常";
                     }
@@ -332,9 +332,8 @@ namespace JalteNor.Utilities
         {
             try
             {
-                string strInfo = "";
-                string PDFSetup = Application.StartupPath + "\\chajian\\" + filename;
-                InstallHelper.Install4Default(PDFSetup);
+                string setupPath = Application.StartupPath + "\\chajian\\" + filename;
+                InstallHelper.Install4Default(setupPath);
                 jcInfo.labJg.Text = "修复成功";
                 jcInfo.labJg.ForeColor = Color.FromArgb(61, 189, 125);
             }
@@ -446,26 +445,26 @@ namespace JalteNor.Utilities
         {
             try
             {
-                Microsoft.Win32.RegistryKey LocalMachine = Microsoft.Win32.Registry.CurrentUser;
+                Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;
                 foreach (var item in lisDomainsExp)
                 {
                     if (item.Type == 0)
                     {
-                        using Microsoft.Win32.RegistryKey registry2 = LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\RANGES", true);
+                        using Microsoft.Win32.RegistryKey registry2 = currentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\RANGES", true);
                         using Microsoft.Win32.RegistryKey registry3 = registry2.CreateSubKey(item.Domain);
                         registry3.SetValue(":Range", item.Domain, Microsoft.Win32.RegistryValueKind.String);
                         registry3.SetValue(item.Protocol, 2, Microsoft.Win32.RegistryValueKind.DWord);
                         registry2.Close();
-                        LocalMachine.Close();
+                        currentUser.Close();
                     }
                     else
                     {
-                        using Microsoft.Win32.RegistryKey registry2 = LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\Domains", true);
+                        using Microsoft.Win32.RegistryKey registry2 = currentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\Domains", true);
                         using Microsoft.Win32.RegistryKey registry3 = registry2.CreateSubKey(item.Domain);
                         using Microsoft.Win32.RegistryKey registry4 = registry3.CreateSubKey(item.TopName);
                         registry4.SetValue(item.Protocol, 2, Microsoft.Win32.RegistryValueKind.DWord);
                         registry2.Close();
-                        LocalMachine.Close();
+                        currentUser.Close();
                     }
                 }
                 jcInfo.labJg.Text = "修复成功";
