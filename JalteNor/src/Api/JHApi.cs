@@ -31,15 +31,15 @@ namespace JalteNor.Api
                 // The one-minute validity is only message text. Nothing in this method enforces
                 // it.
                 string data = "您的验证码" + yzmStr + "，该验证码1分钟内有效，请勿泄漏于他人！";
-                Hashtable bodyPartam = new Hashtable();
-                bodyPartam.Add("DestinationAddresses", tel);
-                bodyPartam.Add("Message", data);
+                Hashtable bodyParam = new Hashtable();
+                bodyParam.Add("DestinationAddresses", tel);
+                bodyParam.Add("Message", data);
                 string sendUrl = "/dev-api/hlht/msg/send";
                 // The signature must be computed over exactly the string that is sent. The table
                 // is serialized twice, here and in the request, so it must not change between the
                 // two calls or the body will no longer match its signature.
-                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
-                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
+                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyParam), AppHelper.appsecret);
+                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyParam), "post", AppHelper.appkeyid, Sign);
                 retEntity = JsonConvert.DeserializeObject<RetEntity<object>>(retstr) ?? retEntity;
 
             }
@@ -232,16 +232,16 @@ namespace JalteNor.Api
             RetEntity<List<UserDwModel>> retEntity = new RetEntity<List<UserDwModel>>();
             try
             {
-                Hashtable bodyPartam = new Hashtable();
+                Hashtable bodyParam = new Hashtable();
                 // Only the first page of up to 100 unit records is requested. Later pages are
                 // never fetched.
-                bodyPartam.Add("page", "1");
-                bodyPartam.Add("bidder_code_type", "2");
-                bodyPartam.Add("page_size", "100");
-                bodyPartam.Add("legal_code", LEGAL_CODE);
+                bodyParam.Add("page", "1");
+                bodyParam.Add("bidder_code_type", "2");
+                bodyParam.Add("page_size", "100");
+                bodyParam.Add("legal_code", LEGAL_CODE);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/legalperson";
-                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
-                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
+                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyParam), AppHelper.appsecret);
+                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyParam), "post", AppHelper.appkeyid, Sign);
                 // This reply is logged before it is parsed, so the raw text is kept even if
                 // parsing throws. The other lookups log after parsing, so a parse failure skips
                 // their log line.
@@ -263,16 +263,16 @@ namespace JalteNor.Api
             RetEntity<List<UserDwModel>> retEntity = new RetEntity<List<UserDwModel>>();
             try
             {
-                Hashtable bodyPartam = new Hashtable();
+                Hashtable bodyParam = new Hashtable();
                 // Same query as GetDwUserListByCode, but filtered by contact phone instead of
                 // legal code, with the same 100-record first page.
-                bodyPartam.Add("page", "1");
-                bodyPartam.Add("bidder_code_type", "2");
-                bodyPartam.Add("page_size", "100");
-                bodyPartam.Add("legal_contact_phone", tel);
-                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
+                bodyParam.Add("page", "1");
+                bodyParam.Add("bidder_code_type", "2");
+                bodyParam.Add("page_size", "100");
+                bodyParam.Add("legal_contact_phone", tel);
+                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyParam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/legalperson";
-                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
+                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyParam), "post", AppHelper.appkeyid, Sign);
                 retEntity = JsonConvert.DeserializeObject<RetEntity<List<UserDwModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetDwUserList",retstr);
 
@@ -292,12 +292,12 @@ namespace JalteNor.Api
             RetEntity<List<UserPersonModel>> retEntity = new RetEntity<List<UserPersonModel>>();
             try
             {
-                Hashtable bodyPartam = new Hashtable();
+                Hashtable bodyParam = new Hashtable();
                 // The person lookup is keyed only by phone and has no paging fields.
-                bodyPartam.Add("tel", tel);
-                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
+                bodyParam.Add("tel", tel);
+                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyParam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/center/user";
-                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
+                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyParam), "post", AppHelper.appkeyid, Sign);
                 retEntity = JsonConvert.DeserializeObject<RetEntity<List<UserPersonModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetPersonUserList",retstr);
 
@@ -317,23 +317,23 @@ namespace JalteNor.Api
             RetEntity<List<HuiYuanInfoModel>> retEntity = new RetEntity<List<HuiYuanInfoModel>>();
             try
             {
-                Hashtable bodyPartam = new Hashtable();
-                bodyPartam.Add("page", "1");
+                Hashtable bodyParam = new Hashtable();
+                bodyParam.Add("page", "1");
                 // At most 10 member records are requested.
-                bodyPartam.Add("page_size", "10");
-                bodyPartam.Add("legal_code", legal_code);
+                bodyParam.Add("page_size", "10");
+                bodyParam.Add("legal_code", legal_code);
                 // When dognum is null or empty the key is left out entirely. The query then covers
                 // every member of the legal code, and the signed body differs from one that
                 // carries the key.
                 if (!string.IsNullOrEmpty(dognum))
                 {
-                    bodyPartam.Add("dognum", dognum);
+                    bodyParam.Add("dognum", dognum);
 
                 }
      
-                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
+                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyParam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/huiyuanuser";
-                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
+                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyParam), "post", AppHelper.appkeyid, Sign);
                 retEntity = JsonConvert.DeserializeObject<RetEntity<List<HuiYuanInfoModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetHuiYuanListByCode",retstr);
             }
@@ -351,25 +351,25 @@ namespace JalteNor.Api
             RetEntity<List<HuiYuanInfoModel>> retEntity = new RetEntity<List<HuiYuanInfoModel>>();
             try
             {
-                Hashtable bodyPartam = new Hashtable();
-                bodyPartam.Add("page", "1");
+                Hashtable bodyParam = new Hashtable();
+                bodyParam.Add("page", "1");
                 
-                bodyPartam.Add("page_size", "10");
+                bodyParam.Add("page_size", "10");
                 // For usertype "1" and "3" the value is sent as danweiguid. For any other type,
                 // including "2", the same value is sent as legal_code.
                 if(usertype == "1" || usertype == "3")
                 {
-                    bodyPartam.Add("danweiguid", danweiguid);
+                    bodyParam.Add("danweiguid", danweiguid);
                 }
                 else
                 {
-                    bodyPartam.Add("legal_code", danweiguid);
+                    bodyParam.Add("legal_code", danweiguid);
                 }
 
 
-                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
+                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyParam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/huiyuanuser";
-                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
+                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyParam), "post", AppHelper.appkeyid, Sign);
                 retEntity = JsonConvert.DeserializeObject<RetEntity<List<HuiYuanInfoModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetHuiYuanList",retstr);
             }
@@ -384,26 +384,26 @@ namespace JalteNor.Api
         }
         public static bool IsExsitHuiYuan(string legal_code, string dognum)
         {
-            bool re = false;
+            bool exists = false;
             RetEntity<List<HuiYuanInfoModel>> retEntity = new RetEntity<List<HuiYuanInfoModel>>();
             try
             {
-                Hashtable bodyPartam = new Hashtable();
-                bodyPartam.Add("page", "1");
-                bodyPartam.Add("page_size", "10");
-                bodyPartam.Add("legal_code", legal_code);
+                Hashtable bodyParam = new Hashtable();
+                bodyParam.Add("page", "1");
+                bodyParam.Add("page_size", "10");
+                bodyParam.Add("legal_code", legal_code);
                 // dognum is always sent here, even when empty, unlike GetHuiYuanListByCode.
-                bodyPartam.Add("dognum", dognum);
+                bodyParam.Add("dognum", dognum);
                
-                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
+                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyParam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/huiyuanuser";
-                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
+                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyParam), "post", AppHelper.appkeyid, Sign);
                 retEntity = JsonConvert.DeserializeObject<RetEntity<List<HuiYuanInfoModel>>>(retstr) ?? retEntity;
                 // True only when at least one returned record has auditstatus "3". A non-200 reply
                 // or any exception yields false, the same as no match.
                 if (retEntity.code == "200" && retEntity.data.Where(u => u.auditstatus == "3").ToList().Count() > 0)
                 {
-                    re = true;
+                    exists = true;
                 }
             }
             catch (Exception ex)
@@ -413,7 +413,7 @@ namespace JalteNor.Api
                 retEntity.msg = ex.Message;
                 LogHelper.WriteLog(ex.Message, "IsExsitHuiYuan");
             }
-            return re;
+            return exists;
         }
         #region 会员
         /// <summary>
@@ -488,14 +488,14 @@ namespace JalteNor.Api
             RetEntity<List<CAModel>> retEntity = new RetEntity<List<CAModel>>();
             try
             {
-                Hashtable bodyPartam = new Hashtable();
+                Hashtable bodyParam = new Hashtable();
                 // Both keys are always added, so a null dognum or legal_code is still sent, and
                 // signed, as a JSON null.
-                bodyPartam.Add("dognum", infoModel.dognum);
-                bodyPartam.Add("legal_code", infoModel.legal_code);
-                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyPartam), AppHelper.appsecret);
+                bodyParam.Add("dognum", infoModel.dognum);
+                bodyParam.Add("legal_code", infoModel.legal_code);
+                string Sign = AppHelper.HMACSHA1Text(JsonConvert.SerializeObject(bodyParam), AppHelper.appsecret);
                 string sendUrl = Program.configEntity.ApiUrl + "/dev-api/hlht/jh/exca";
-                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyPartam), "post", AppHelper.appkeyid, Sign);
+                string retstr = HttpWebJHHelper.GetReqData(sendUrl, JsonConvert.SerializeObject(bodyParam), "post", AppHelper.appkeyid, Sign);
                 retEntity = JsonConvert.DeserializeObject<RetEntity<List<CAModel>>>(retstr) ?? retEntity;
                 LogHelper.WriteLog( "GetCAList",retstr);
             }

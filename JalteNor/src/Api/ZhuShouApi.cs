@@ -38,8 +38,8 @@ namespace JalteNor.Api
                     string url = Program.configEntity.ApiUrl + "/dev-api/system/key/zs/list?updateTime=" + strendTime;
                     // The signature covers an empty string, matching the empty body sent with the
                     // request.
-                    var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
-                    string result = HttpWebJHHelper.GetReqData(url,"","get",AppHelper.appkeyid,hmac2);
+                    var hmac = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
+                    string result = HttpWebJHHelper.GetReqData(url,"","get",AppHelper.appkeyid,hmac);
 
                     ret = JsonConvert.DeserializeObject<RetEntity<List<InfoKeyModel>>>(result) ?? ret;
                     string cachePath = Application.StartupPath + "/Cache/CAList.txt";
@@ -61,10 +61,10 @@ namespace JalteNor.Api
                     {
                         // If ggzy.json does not exist, its LastWriteTime is the earliest file
                         // time, so the newer-than test fails and nothing is copied.
-                        FileInfo f1 = new FileInfo(filePath);
-                        FileInfo f2 = new FileInfo(ggzyPath);
+                        FileInfo systemFile = new FileInfo(filePath);
+                        FileInfo cacheFile = new FileInfo(ggzyPath);
                         //刚下载的比目标缓存文件要新
-                        if (f2.LastWriteTime > f1.LastWriteTime)
+                        if (cacheFile.LastWriteTime > systemFile.LastWriteTime)
                         {
                             File.Copy(ggzyPath, filePath, true);
                         }
@@ -105,8 +105,8 @@ namespace JalteNor.Api
                 {
                     string url = Program.configEntity.ApiUrl + "/dev-api/system/ra/zhengze/list";
 
-                    var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
-                    string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
+                    var hmac = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
+                    string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac);
                     ret = JsonConvert.DeserializeObject<RetEntity<List<InfoRaModel>>>(result) ?? ret;
                     string cachePath = Application.StartupPath + "/Cache/CARegexList.txt";
                     string ggzyPath = Application.StartupPath + "/Cache/ggzyRegex.json";
@@ -120,10 +120,10 @@ namespace JalteNor.Api
                     string filePath = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86) + "\\ggzyRegex.json";
                     if (File.Exists(filePath))
                     {
-                        FileInfo f1 = new FileInfo(filePath);
-                        FileInfo f2 = new FileInfo(ggzyPath);
+                        FileInfo systemFile = new FileInfo(filePath);
+                        FileInfo cacheFile = new FileInfo(ggzyPath);
                         //刚下载的比目标缓存文件要新
-                        if (f2.LastWriteTime > f1.LastWriteTime)
+                        if (cacheFile.LastWriteTime > systemFile.LastWriteTime)
                         {
                             File.Copy(ggzyPath, filePath, true);
                         }
@@ -156,8 +156,8 @@ namespace JalteNor.Api
                 if (cacheRet.code == "200" || cacheRet.code == "400")
                 {
                     string url = Program.configEntity .ApiUrl + "/dev-api/system/plugfile/all/list";
-                    var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
-                    string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
+                    var hmac = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
+                    string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac);
                     ret = JsonConvert.DeserializeObject<RetEntity<List<PlugFileEntity>>>(result) ?? ret;
                     string cachePath = Application.StartupPath + "/Cache/PlugFileList.txt";
                     if (ret.code == "200")
@@ -190,8 +190,8 @@ namespace JalteNor.Api
                 if (cacheRet.code == "200" || cacheRet.code == "400")
                 {
                     string url = Program.configEntity.ApiUrl + "/dev-api/system/apiuser/query/plug/list";
-                    var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
-                    string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
+                    var hmac = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
+                    string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac);
                     ret = JsonConvert.DeserializeObject<RetEntity<List<AppModel>>>(result) ?? ret;
                     string cachePath = Application.StartupPath + "/Cache/AppList.txt";
                     string ggzyPath = Application.StartupPath + "/Cache/ggzyApp.json";
@@ -204,10 +204,10 @@ namespace JalteNor.Api
                     string filePath = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86) + "\\ggzyApp.json";
                     if (File.Exists(filePath))
                     {
-                        FileInfo f1 = new FileInfo(filePath);
-                        FileInfo f2 = new FileInfo(ggzyPath);
+                        FileInfo systemFile = new FileInfo(filePath);
+                        FileInfo cacheFile = new FileInfo(ggzyPath);
                         //刚下载的比目标缓存文件要新
-                        if (f2.LastWriteTime > f1.LastWriteTime)
+                        if (cacheFile.LastWriteTime > systemFile.LastWriteTime)
                         {
                             File.Copy(ggzyPath, filePath, true);
                         }
@@ -243,8 +243,8 @@ namespace JalteNor.Api
                 // replaced only on 200.
                 string cachePath = Application.StartupPath + "/Cache/JyxtList.txt";
                 string url = Program.configEntity.ApiUrl + "/dev-api/system/jy/zs/list";
-                var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
-                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
+                var hmac = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
+                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac);
 
                 ret = JsonConvert.DeserializeObject<RetEntity<List<JyxtModel>>>(result) ?? ret;
 
@@ -274,8 +274,8 @@ namespace JalteNor.Api
             {
                 string cachePath = Application.StartupPath + "/Cache/ContactList.txt";
                 string url = Program.configEntity.ApiUrl + "/dev-api/system/contact/zs/list";
-                var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
-                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
+                var hmac = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
+                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac);
 
                 // The contact reply is read into the same JyxtModel list type as the trading
                 // systems.
@@ -310,8 +310,8 @@ namespace JalteNor.Api
                 // gets its own cache file.
                 string cachePath = Application.StartupPath + "/Cache/"+name+".txt";
                 string url = "/prod-api/system/dict/data/type/new/"+name;
-                var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
-                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
+                var hmac = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
+                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac);
 
                 ret = JsonConvert.DeserializeObject<RetEntity<List<DicModel>>>(result) ?? ret;
 
@@ -344,8 +344,8 @@ namespace JalteNor.Api
                 // Like the trading system list, this fetches on every call with no cache check.
                 string cachePath = Application.StartupPath + "/Cache/ZhuShouNewPlugList.txt";
                 string url = "/dev-api/system/newplug/zs/list";
-                var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
-                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
+                var hmac = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
+                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac);
 
                 ret = JsonConvert.DeserializeObject<RetEntity<List<PlugsModel>>>(result) ?? ret;
 
@@ -400,8 +400,8 @@ namespace JalteNor.Api
 
                 // versionIn is appended to the query string as given, with no escaping.
                 string url = "/dev-api/system/version/zs/list/new?versionIn=" + versionIn;
-                var hmac2 = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
-                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac2);
+                var hmac = AppHelper.HMACSHA1Text("", AppHelper.appsecret);
+                string result = HttpWebJHHelper.GetReqData(url, "", "get", AppHelper.appkeyid, hmac);
 
                 ret = JsonConvert.DeserializeObject<RetEntity<ZhuShouEntity>>(result) ?? ret;
 
