@@ -39,7 +39,7 @@ namespace JalteNor
         USBWatcherHelper watcherHelper = new USBWatcherHelper();
 
         #region 变量定义
-        const int VM_NCLBUTTONDOWN = 0xA1;
+        const int WM_NCLBUTTONDOWN = 0xA1;
         const int HTCAPTION = 2;
         /// <summary>
         /// Must list every header tab name, since SetBackColor looks each one up in panHeader.
@@ -52,8 +52,6 @@ namespace JalteNor
         public UC_Help uC_Help = new UC_Help();
         public UC_JHNew uC_JH = new UC_JHNew();
         public UC_PDF uC_PDF = new UC_PDF();
-
-        const int LOGINFORM_MSG = 1024;
 
         string selectedName = "picHome";
 
@@ -216,26 +214,25 @@ namespace JalteNor
 
             System.Threading.Thread.Sleep(500);
 
-            int num = 0;
+            int keyCount = 0;
             Log4Helper.WriteLog("B1");
             var list = USBHelper.GetAllUsbDevices();
             Log4Helper.WriteLog("B11");
-            var str = JsonConvert.SerializeObject(list.data);
             Log4Helper.WriteLog("B12");
-            var cacache = CacheApi.GetCACacheList();
+            var caCache = CacheApi.GetCACacheList();
             Log4Helper.WriteLog("B13");
 
             var lisinfo = new List<InfoKeyModel>();
             Log4Helper.WriteLog("B14");
-            foreach (var item_key in cacache.data)
+            foreach (var item_key in caCache.data)
             {
                 var count = list.data.Where(t => t.vid == item_key.vid && t.pid == item_key.pid).Count();
                 if (count > 0)
                 {
                     Log4Helper.WriteLog("B15");
-                    // num counts plugged devices, while lisinfo counts key models. Two keys with
-                    // the same vid and pid add 2 to num but only one entry to lisinfo.
-                    num += count;
+                    // keyCount counts plugged devices, while lisinfo counts key models. Two keys with
+                    // the same vid and pid add 2 to keyCount but only one entry to lisinfo.
+                    keyCount += count;
                     lisinfo.Add(item_key);
                     Log4Helper.WriteLog("Ukey",JsonConvert.SerializeObject(item_key));
                 }
@@ -254,11 +251,11 @@ namespace JalteNor
             }
             Log4Helper.WriteLog("B16");
             Program.configEntity.bInsert = insert;
-            Program.configEntity.KeyNum = num;
+            Program.configEntity.KeyNum = keyCount;
             Program.configEntity.lisKey = lisinfo;
 
             Log4Helper.WriteLog("A1");
-            if (num>0)
+            if (keyCount>0)
             {
                 this.Invoke(new Action(this.Show));
 
@@ -440,7 +437,7 @@ namespace JalteNor
             ReleaseCapture();//释放鼠标捕获
             // The form has no border, so a press on the header is passed to Windows as a press on
             // the caption. That lets the user drag the window.
-            SendMessage(this.Handle, VM_NCLBUTTONDOWN, HTCAPTION, 0);//发送消息
+            SendMessage(this.Handle, WM_NCLBUTTONDOWN, HTCAPTION, 0);//发送消息
         }
 
         private void notifyIcon1_Click(object sender, EventArgs e)
@@ -476,10 +473,7 @@ namespace JalteNor
         {
             try
             {
-                var ret = new RetEntity<ZhuShouEntity>();
-
-                var appId = Program.configEntity.APP_ID; 
-                ret = ZhuShouApi.GetZhuShouVersionInfo(Program.configEntity.APP_VERSION);
+                var ret = ZhuShouApi.GetZhuShouVersionInfo(Program.configEntity.APP_VERSION);
                 // Any reply other than code "200" with status "1" gets the same message as being
                 // up to date.
                 if (ret.code == "200" && ret.data.status == "1")

@@ -52,7 +52,7 @@ namespace JalteNor.Main
                         retEntity = CacheApi.GetPlugsList();
                     }
                 };
-                bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(workerGetJyxtList_RunWorkerCompleted);
+                bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(workerGetPlugList_RunWorkerCompleted);
                 bw.RunWorkerAsync(this);
             }
             catch (Exception ex)
@@ -61,14 +61,14 @@ namespace JalteNor.Main
             }
         }
 
-        private void workerGetJyxtList_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void workerGetPlugList_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             try
             {
                 string html = Properties.Resources.chajian;
-                string imgBase64 = AppDomain.CurrentDomain.BaseDirectory + "h5/image/";
+                string imgDir = AppDomain.CurrentDomain.BaseDirectory + "h5/image/";
                 string jqueryStr = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "h5/js/jquery-1.11.3.min.js");
-                string refreshStr = "data:image/png;base64," + ImageHelper.ImgToBase64String(imgBase64 + "refresh.png");
+                string refreshStr = "data:image/png;base64," + ImageHelper.ImgToBase64String(imgDir + "refresh.png");
                 StringBuilder liststr = new StringBuilder();
                 if (retEntity.code == "200")
                 {
@@ -340,7 +340,6 @@ namespace JalteNor.Main
                     Thread.Sleep(1000);
                     code1 = "";
                     saveFile = saveFile.Replace("/", "\\");
-                    string str = string.Empty;
                     InstallHelper.Install4MicrosoftWindowsInstaller(saveFile, "", ref code1);
 
                 }

@@ -19,7 +19,6 @@ namespace JalteNor.Main
             InitializeComponent();
             Bind();
         }
-        RetEntity<List<ContactModel>> retEntity = new RetEntity<List<ContactModel>>();
 
         public string FileUrl { get; } = Program.configEntity.FileUrl;
         public string JsonStr { get; set; }

@@ -60,9 +60,9 @@ namespace JalteNor.Main
                 else if (!string.IsNullOrEmpty(plugs.versionpath))
                 {
                     string version = RegistryHelper.GetValue(plugs.versionpath.Split('@')[0], plugs.versionpath.Split('@')[1]);
-                    Version version1;
-                    Version version2;
-                    if (Version.TryParse(version, out version1) && Version.TryParse(plugs.version, out version2) && version2 > version1)
+                    Version installed;
+                    Version required;
+                    if (Version.TryParse(version, out installed) && Version.TryParse(plugs.version, out required) && required > installed)
                     {
                         msg = "版本较低";
                     }

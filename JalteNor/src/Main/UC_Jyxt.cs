@@ -24,8 +24,7 @@ namespace JalteNor.Main
 
             // The version is read and handed to the feature setup before any page is loaded into
             // the browser.
-            int Version = BrowserHelper.GetBrowserVersion();
-            BrowserHelper.SetWebBrowserFeatures(Version);
+            BrowserHelper.SetWebBrowserFeatures(BrowserHelper.GetBrowserVersion());
 
             string notice = "<div style='color:#1890FF;font-family: Microsoft YaHei;font-weight:bold;size:15px;text-align:center;'>数据获取中。。。</div>";
             wbJyxt.DocumentText = notice;

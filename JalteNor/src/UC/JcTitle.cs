@@ -48,13 +48,13 @@ namespace JalteNor.UC
                 try
                 {
                     string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
-                    string str2 = @"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\eSignClient@Ref";
+                    string refRegEntry = @"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\eSignClient@Ref";
                     // The part before '@' is the key path and the part after it is the value name.
                     // A trailing ';' is trimmed so the last entry is not empty. For example,
                     // "a;b;" gives "b".
-                    string[] strArray = RegistryHelper.GetValue(str2.Split(new char[] { '@' })[0], str2.Split(new char[] { '@' })[1]).TrimEnd(new char[] { ';' }).Split(new char[] { ';' });
-                    string str3 = strArray[strArray.Length - 1];
-                    string fileName = @"C:\Program Files (x86)\KingGrid\iSignature_" + str3 + @"_V11\iStylePDF.exe";
+                    string[] refValues = RegistryHelper.GetValue(refRegEntry.Split(new char[] { '@' })[0], refRegEntry.Split(new char[] { '@' })[1]).TrimEnd(new char[] { ';' }).Split(new char[] { ';' });
+                    string lastRef = refValues[refValues.Length - 1];
+                    string fileName = @"C:\Program Files (x86)\KingGrid\iSignature_" + lastRef + @"_V11\iStylePDF.exe";
                     // The fixed prefix is replaced with this machine's actual 32-bit Program Files
                     // folder.
                     fileName = fileName.Replace(@"C:\Program Files (x86)", folderPath);
@@ -67,8 +67,8 @@ namespace JalteNor.UC
                         using (Process process = new Process())
                         {
                             process.StartInfo.FileName = fileName;
-                            string str5 = Application.StartupPath + @"\pdf\";
-                            process.StartInfo.Arguments = "\"" + str5 + "test" + pdfType.ToString() + ".pdf\"";
+                            string pdfDir = Application.StartupPath + @"\pdf\";
+                            process.StartInfo.Arguments = "\"" + pdfDir + "test" + pdfType.ToString() + ".pdf\"";
                             process.Start();
                         }
                     }
@@ -85,8 +85,8 @@ namespace JalteNor.UC
             // A failed copy is only logged, so OpenPDF still goes on and launches.
             try
             {
-                string str = Application.StartupPath + @"\pdf\";
-                System.IO.File.Copy(str + "test.pdf", str + "test" + pdfType.ToString() + ".pdf", true);
+                string pdfDir = Application.StartupPath + @"\pdf\";
+                System.IO.File.Copy(pdfDir + "test.pdf", pdfDir + "test" + pdfType.ToString() + ".pdf", true);
             }
             catch (Exception exception)
             {
