@@ -381,7 +381,7 @@ namespace JalteNor.Main
                         btnJc.Text = "正在修复";
                     }));
                     SetProcessPercent(80);
-                    Repaire();
+                    Repair();
 
                 }
                 else
@@ -412,7 +412,7 @@ namespace JalteNor.Main
         /// <summary>
         /// 修复
         /// </summary>
-        private void Repaire()
+        private void Repair()
         {
             // One try covers the whole loop, so an exception ends the remaining repairs. The
             // finally block always leaves the state at Retest.
@@ -479,7 +479,7 @@ namespace JalteNor.Main
                         break;
 
                     case ButtonState.Repair:
-                        Repaire();
+                        Repair();
                         break;
 
                     case ButtonState.Retest:

@@ -66,7 +66,7 @@ namespace JalteNor.Main
         }
 
         /// <summary>
-        /// Rows carrying a repair method, added by AddInfo and consumed by Repaire. The list is
+        /// Rows carrying a repair method, added by AddInfo and consumed by Repair. The list is
         /// cleared at the start of each run.
         /// </summary>
         private List<JcInfo> ErrorLabelList = new List<JcInfo>();
@@ -189,8 +189,8 @@ namespace JalteNor.Main
 
                 //检测受信站点
                 this.AddTitle("IE浏览器设置检测");
-                RegistryKey regkSofeware = Microsoft.Win32.Registry.CurrentUser;
-                RegistryKey rgkSofeware = regkSofeware.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\Domains");
+                RegistryKey rgkCurrentUser = Microsoft.Win32.Registry.CurrentUser;
+                RegistryKey rgkSofeware = rgkCurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\Domains");
 
                 string[] subKeysDomains = rgkSofeware.GetSubKeyNames();
                 int domains = 0;
@@ -207,7 +207,7 @@ namespace JalteNor.Main
                     }
                 }
                 rgkSofeware.Close();
-                rgkSofeware = regkSofeware.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\RANGES");
+                rgkSofeware = rgkCurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\RANGES");
                 string[] subRanges = rgkSofeware.GetSubKeyNames();
                 foreach (IpModel ip in lisExpIps)
                 {
@@ -228,7 +228,7 @@ namespace JalteNor.Main
                 else
                 {
                     // The missing sites are handed to YjjcHelper before the row is added, so
-                    // SetBelieveSite can read them when Repaire runs.
+                    // SetBelieveSite can read them when Repair runs.
                     YjjcHelper.lisDomainsExp = lisExp;
                     this.AddInfo("受信任站点", "检测异常", 1, "SetBelieveSite");
                 }
@@ -236,7 +236,7 @@ namespace JalteNor.Main
                 // Zone 2 is the Internet Explorer trusted-sites zone. Each value is checked only
                 // if it is present, and the cast expects a DWORD. A missing value adds no row.
                 rgkSofeware.Close();
-                rgkSofeware = regkSofeware.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\Zones\2");
+                rgkSofeware = rgkCurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\Zones\2");
                 if (rgkSofeware.GetValue("1001") != null)
                 {
                     int v1001 = (int)rgkSofeware.GetValue("1001");
@@ -273,7 +273,7 @@ namespace JalteNor.Main
                     GetActiveInfo(v1607, "跨域浏览子框架", "SetActive|1607");
                 }
                 rgkSofeware.Close();
-                regkSofeware.Close();
+                rgkCurrentUser.Close();
             }
             else
             {
@@ -350,7 +350,7 @@ namespace JalteNor.Main
             this.panJc.Invoke(new Action(() =>
             {
                 JcInfo jcinfo = new JcInfo(info, jcInfo, showType);
-                // Only rows given a method are queued for Repaire. A row with showType 1 and no
+                // Only rows given a method are queued for Repair. A row with showType 1 and no
                 // method is shown as an error but never repaired.
                 if (!string.IsNullOrEmpty(methodName))
                 {
@@ -611,7 +611,6 @@ namespace JalteNor.Main
             //江苏公共资源CA控件
             string productCode = "{A5DEC20D-1893-46AD-84F1-72431B06DBD7}";
             //HKEY_CLASSES_ROOT\WOW6432Node\CLSID\{D307DD68-2D7E-4EDE-943D-7A59C839740C}
-            bool isNormal = false;
             bool bNjca = true;
             // The CA control counts as installed when its in-process server is registered under
             // the 32-bit (WOW6432Node) CLSID view.
@@ -691,7 +690,7 @@ namespace JalteNor.Main
                 var jrRes = cryptApi.GGZY_GetCert(0);
                 string endCert = "";
                 string jrCert = "";
-                string endCertCompany = "";
+                string endCertSn = "";
                 // An empty certificate ends TestDriver here. Residual-certificate cleanup and the
                 // encryption checks are skipped, and any error text from the crypto library is
                 // shown as a warning.
@@ -709,9 +708,9 @@ namespace JalteNor.Main
                     {
                         this.AddInfo("证书有效期", "检测正常", 0, "");
                     }
-                    var strSearchType = cryptApi.GGZY_GetCertInfo(jrRes, 144);
+                    var orgCode = cryptApi.GGZY_GetCertInfo(jrRes, 144);
                     jrCert = cryptApi.GGZY_GetCertInfo(jrRes, 2);
-                    bJh = JHApi.IsExsitHuiYuan(strSearchType, jrCert);
+                    bJh = JHApi.IsExsitHuiYuan(orgCode, jrCert);
                     var endRes = cryptApi.GGZY_SignData(data);
                     if (!string.IsNullOrEmpty(endRes))
                     {
@@ -742,10 +741,10 @@ namespace JalteNor.Main
                 }
                 //清理残留证书
                 endCert = cryptApi.GGZY_GetCert(1);
-                endCertCompany = cryptApi.GGZY_GetCertInfo(endCert, 2);
+                endCertSn = cryptApi.GGZY_GetCertInfo(endCert, 2);
                 // Both values are lower-cased before being passed, as the helper compares the
                 // store's serials lower-cased.
-                List<string> jrCerts = new List<string>() { jrCert.ToLower(), endCertCompany.ToLower() };
+                List<string> jrCerts = new List<string>() { jrCert.ToLower(), endCertSn.ToLower() };
                 bool bClearCert = CertificatesHelper.ClearCacheCerts(jrCerts);
                 // true means something was removed. false is reported as normal.
                 if (bClearCert)
@@ -859,7 +858,7 @@ namespace JalteNor.Main
                     if (this.ErrorLabelList.Count > 0)
                     {
                         // Collected repair rows trigger repairs at once, on this same worker
-                        // thread. Repaire then sets the state to Retest.
+                        // thread. Repair then sets the state to Retest.
                         this.currentState = ButtonState.Repair;
                         this.labJc.Invoke(new Action(() =>
                         {
@@ -870,7 +869,7 @@ namespace JalteNor.Main
                             btnJc.Text = "正在修复";
                         }));
                         SetProcessPercent(80);
-                        Repaire();
+                        Repair();
                     }
                     else
                     {
@@ -907,7 +906,7 @@ namespace JalteNor.Main
         /// It is called inline by Test, by the Repair state of OnitTest, and before the second
         /// driver check of the QR flow.
         /// </summary>
-        private void Repaire()
+        private void Repair()
         {
             try
             {
@@ -924,28 +923,28 @@ namespace JalteNor.Main
                     }
                     else
                     {
-                        Type t1 = typeof(YjjcHelper);
+                        Type type = typeof(YjjcHelper);
                         if (methodName.IndexOf("|") > 0)
                         {
-                            string[] arrr = methodName.Split('|');
+                            string[] methodNameGroup = methodName.Split('|');
                             // YjjcHelper must expose a public static method with exactly this
                             // name. The text before the first '|' is the method name and the text
                             // after it is passed as a string ahead of the row, so "DownloadPlug|"
                             // plus an id becomes DownloadPlug(id, jcInfo). Any text after a second
                             // '|' is dropped. The SetActive called this way is YjjcHelper's
                             // (string, JcInfo) overload, not the method in this class.
-                            t1.InvokeMember(arrr[0],
+                            type.InvokeMember(methodNameGroup[0],
                                 BindingFlags.Static |
                                 BindingFlags.Public |
                                 BindingFlags.InvokeMethod,
-                                null, null, new object[] { arrr[1], jcInfo });
+                                null, null, new object[] { methodNameGroup[1], jcInfo });
                         }
                         else
                         {
                             // Names without '|' receive only the row. A name starting with '|'
                             // gives IndexOf 0, so it also lands here and is looked up with the bar
                             // still in it.
-                            t1.InvokeMember(methodName,
+                            type.InvokeMember(methodName,
                                 BindingFlags.Static |
                                 BindingFlags.Public |
                                 BindingFlags.InvokeMethod,
@@ -962,7 +961,7 @@ namespace JalteNor.Main
             }
             finally
             {
-                // The QR flow calls Repaire in the middle of its run, so the bar and button must
+                // The QR flow calls Repair in the middle of its run, so the bar and button must
                 // not be reset there.
                 if (jclx == 0)
                 {
@@ -986,7 +985,7 @@ namespace JalteNor.Main
                 {
                     labJc.Text = "检测中...";
                 }));
-                // Test and Retest both run the full check. Repair reruns Repaire on the rows left
+                // Test and Retest both run the full check. The Repair state runs Repair() again on the rows left
                 // in ErrorLabelList.
                 switch (currentState)
                 {
@@ -994,7 +993,7 @@ namespace JalteNor.Main
                         Test();
                         break;
                     case ButtonState.Repair:
-                        Repaire();
+                        Repair();
                         break;
                     case ButtonState.Retest:
                         Test();
@@ -1065,7 +1064,7 @@ namespace JalteNor.Main
 
         /// <summary>
         /// 0 for the local one-click check, 1 for the QR phone flow. It decides what btnJc does and
-        /// whether Test and Repaire finish the bar.
+        /// whether Test and Repair finish the bar.
         /// </summary>
         private int jclx = 0;
 
@@ -1130,13 +1129,13 @@ namespace JalteNor.Main
             {
                 // Type 13 tells the server the session is over. Failures are only logged, so
                 // callers go on to AppJcEnd regardless.
-                AppQrModel http11 = new AppQrModel()
+                AppQrModel http13 = new AppQrModel()
                 {
                     uuid = this.uuid,
                     type = "13",
                     data = ""
                 };
-                AppHelper.UpdateQRResult(http11);
+                AppHelper.UpdateQRResult(http13);
             }
             catch (Exception ex)
             {
@@ -1176,7 +1175,7 @@ namespace JalteNor.Main
             bool bNormal = true;
             try
             {
-                // The panel and the error rows are cleared first, so the second call after Repaire
+                // The panel and the error rows are cleared first, so the second call after Repair
                 // starts from a fresh list.
                 ErrorLabelList.Clear();
                 Program.configEntity.IsJc = true;
@@ -1302,13 +1301,13 @@ namespace JalteNor.Main
                             if (string.IsNullOrEmpty(appModel.dllPath)) { AppConfigError(); }
                             else
                             {
-                                // One repair attempt is made: on failure Repaire runs, and after 3
+                                // One repair attempt is made: on failure Repair runs, and after 3
                                 // seconds the check is repeated once before giving up.
                                 bool bOk = TestAppDriver(appModel);
                                 if (!bOk)
                                 {
                                     //如果不通过，先修复，然后再开始
-                                    Repaire();
+                                    Repair();
                                     SetProcessPercent(30);
                                     System.Threading.Thread.Sleep(3000);
                                     bOk = TestAppDriver(appModel);
@@ -1327,7 +1326,7 @@ namespace JalteNor.Main
                                     //CertList
                                     string endCert = http10.cert;
                                     string endCertId = cryptApi.GGZY_GetCertInfo(endCert, 144);
-                                    string endCertCompany = cryptApi.GGZY_GetCertInfo(endCert, 2);
+                                    string endCertSn = cryptApi.GGZY_GetCertInfo(endCert, 2);
                                     //http11回复手机端已验证
                                     AppQrModel http11 = new AppQrModel()
                                     {
