@@ -464,8 +464,8 @@ namespace JalteNor.Main
                     //先卸载已安装的版本
                     if (RegistryHelper.IsExsit(item.setup))
                     {
-                        string tempStr2 = item.setup.Replace("\\", "/");
-                        string subName = tempStr2.Substring(tempStr2.LastIndexOf("/") + 1);
+                        string setupPath = item.setup.Replace("\\", "/");
+                        string subName = setupPath.Substring(setupPath.LastIndexOf("/") + 1);
                         InstallHelper.Uninstall4MicrosoftWindowsInstaller("", subName, ref msg);
                         Thread.Sleep(1000);
                     }
@@ -501,14 +501,14 @@ namespace JalteNor.Main
                 //加密锁插件驱动检测
                 bool SEJMSuccess = TestDriverByCode("{C4A16E3A-4999-4828-8052-D4B87251917D}");
                 bool KGDriverSuccess = TestDriverByCode("{A5DEC20D-1893-46AD-84F1-72431B06DBD7}");
-                bool KGDriver2Success2 = TestDriverByCode("{96F003A3-DBEB-49EE-A3C0-2183C22AC635}_is1");
-                if (!KGDriverSuccess && !KGDriver2Success2)
+                bool KGDriver2Success = TestDriverByCode("{96F003A3-DBEB-49EE-A3C0-2183C22AC635}_is1");
+                if (!KGDriverSuccess && !KGDriver2Success)
                 {
                     PlugsModel item = CacheApi.GetPlugsList().data.Where(u => u.setup.Contains("{96F003A3-DBEB-49EE-A3C0-2183C22AC635}_is1")).FirstOrDefault();
-                    bool bSuccess = DownloadPlug(item);
+                    DownloadPlug(item);
                     Thread.Sleep(2000);
-                    KGDriver2Success2 = TestDriverByCode("{96F003A3-DBEB-49EE-A3C0-2183C22AC635}_is1");
-                    if (!KGDriver2Success2)
+                    KGDriver2Success = TestDriverByCode("{96F003A3-DBEB-49EE-A3C0-2183C22AC635}_is1");
+                    if (!KGDriver2Success)
                     {
                         msg = "安装异常，请到插件管理安装互联互通签章组件后再试！";
                         return;
@@ -543,8 +543,7 @@ namespace JalteNor.Main
                         msg = "加密证书读取失败！";
                         return;
                     }
-                    string serialNumberStr = cryptApi.GGZY_GetCertInfo(model.signcert, 2);//序列号
-                    model.serialNumber = serialNumberStr;
+                    model.serialNumber = cryptApi.GGZY_GetCertInfo(model.signcert, 2);//序列号
 
                     string yxqStr = cryptApi.GGZY_GetCertInfo(model.signcert, 54);//有效期  
                     if (DateTime.Now > DateTime.Parse(yxqStr))
@@ -576,12 +575,12 @@ namespace JalteNor.Main
                     }
 
                     System.Security.Cryptography.X509Certificates.X509Certificate2 cert = new System.Security.Cryptography.X509Certificates.X509Certificate2(Convert.FromBase64String(model.signcert));
-                    string subject = cert.GetKeyAlgorithm();
-                    if (subject == "1.2.840.113549.1.1.1")
+                    string keyAlgorithm = cert.GetKeyAlgorithm();
+                    if (keyAlgorithm == "1.2.840.113549.1.1.1")
                     {
                         publickey_algorithm = "1";
                     }
-                    else if (subject == "1.2.840.10045.2.1")
+                    else if (keyAlgorithm == "1.2.840.10045.2.1")
                     {
                         publickey_algorithm = "2";
                     }
@@ -715,9 +714,8 @@ namespace JalteNor.Main
                     string issuerIdStrLong= cryptApi.GGZY_GetCertInfo(appJhResModel.certBase64, 7);
 
                     string certFile = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86) + "\\ggzyRegex.json";
-                    List<InfoRaModel> lisRaModel = new List<InfoRaModel>();
                     string decContent = File.ReadAllText(certFile);
-                    lisRaModel = JsonConvert.DeserializeObject<List<InfoRaModel>>(decContent);
+                    List<InfoRaModel> lisRaModel = JsonConvert.DeserializeObject<List<InfoRaModel>>(decContent);
 
 
                     InfoRaModel raModel = null;
@@ -750,13 +748,13 @@ namespace JalteNor.Main
                         return;
                     }
 
-                    string certId = cryptApi.GGZY_GetCertInfo(appJhResModel.certBase64, 146);//证书ID
-                    string certLogin = cryptApi.GGZY_GetCertInfo(appJhResModel.certBase64, 144);//登录账号 跟编码
+                    string username = cryptApi.GGZY_GetCertInfo(appJhResModel.certBase64, 146);//用户名称
+                    string userCode = cryptApi.GGZY_GetCertInfo(appJhResModel.certBase64, 144);//用户编码
                     string yxq = cryptApi.GGZY_GetCertInfo(appJhResModel.certBase64, 54);//有效期  
                     if (DateTime.Now > DateTime.Parse(yxq))
                     {
                         msg = "当前证书已过期，无法激活！";
-                        webBrowser1.Document.InvokeScript("setAppInfo", new object[] { content, certId, certLogin, msg });
+                        webBrowser1.Document.InvokeScript("setAppInfo", new object[] { content, username, userCode, msg });
                         return;
                     }
                     lisPlugs = CacheApi.GetPlugsList().data;
@@ -781,7 +779,7 @@ namespace JalteNor.Main
                     {
                         msg = "移动CA证书配置异常！";
                     }
-                    webBrowser1.Document.InvokeScript("setAppInfo", new object[] { content, certId, certLogin,msg });
+                    webBrowser1.Document.InvokeScript("setAppInfo", new object[] { content, username, userCode,msg });
                 }
                 catch (Exception ex)
                 {
@@ -1284,7 +1282,7 @@ namespace JalteNor.Main
                 //删除已存在的签章数据
                 SealReqModel body = new SealReqModel();
                 body.keySn = infoModel.dognum;
-                RetEntity<SealResModel<object>> retDel = JHApi.DelSeal(body);
+                JHApi.DelSeal(body);
 
                 //业务系统签章激活操作
                 LogHelper.WriteLog("jhlx", jhlx + "");

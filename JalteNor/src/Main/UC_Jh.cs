@@ -390,7 +390,7 @@ namespace JalteNor.Main
                     {
                         var plug = CacheApi.GetPlugsList().data.Where(u => u.setup.Contains("{96F003A3-DBEB-49EE-A3C0-2183C22AC635}_is1")).FirstOrDefault();
 
-                        bool flag = DownloadPlug(plug);
+                        DownloadPlug(plug);
 
                         //检测是否安装成功
                         Thread.Sleep(2000);
@@ -471,19 +471,19 @@ namespace JalteNor.Main
                         //获取印章列表
                         SealToolHelper sealToolHelper = new SealToolHelper();
 
-                        var folder64x = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+                        var programFilesX86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
 
                         List<string> lisSealFile = new List<string>();
                         lisSealFile.Add("JSZY_SealTool.dll");
                         if (tssq86Flag)
                         {
-                            lisSealFile.Add(folder64x + "\\PDF签章工具\\JSZY_SealTool_GX.dll");
-                            lisSealFile.Add(folder64x + "\\PDF签章工具\\KG_ReadSealInfo.dll");
+                            lisSealFile.Add(programFilesX86 + "\\PDF签章工具\\JSZY_SealTool_GX.dll");
+                            lisSealFile.Add(programFilesX86 + "\\PDF签章工具\\KG_ReadSealInfo.dll");
                         }
                         else
                         {
                             lisSealFile.Add("JSZY_SealTool_GX.dll");
-                            lisSealFile.Add(folder64x + "\\互联互通签章组件\\KG_ReadSealInfo.dll");
+                            lisSealFile.Add(programFilesX86 + "\\互联互通签章组件\\KG_ReadSealInfo.dll");
                         }
 
                         string rightSealTool = "";
@@ -594,9 +594,8 @@ namespace JalteNor.Main
 
                     //匹配证书源
                     var infoRaJsonPath = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86) + "\\ggzyRegex.json";
-                    List<InfoRaModel> lisInfoRaModel = new List<InfoRaModel>();
                     var infoRaJson = File.ReadAllText(infoRaJsonPath);
-                    lisInfoRaModel = Newtonsoft.Json.JsonConvert.DeserializeObject<List<InfoRaModel>>(infoRaJson);
+                    List<InfoRaModel> lisInfoRaModel = Newtonsoft.Json.JsonConvert.DeserializeObject<List<InfoRaModel>>(infoRaJson);
 
                     InfoRaModel infoRaModel = null;
                     foreach (var item in lisInfoRaModel)
@@ -659,7 +658,7 @@ namespace JalteNor.Main
                         {
                             var item = CacheApi.GetPlugsList().data.Where(u => u.setup.Contains(appModel.setup)).FirstOrDefault();
 
-                            flag = DownloadPlug(item);
+                            DownloadPlug(item);
 
                             //检测是否安装成功
                             Thread.Sleep(2000);
@@ -1039,7 +1038,7 @@ namespace JalteNor.Main
                 SealReqModel model = new SealReqModel();
                 model.keySn = infoModel.dognum;
 
-                var retTestEntity = JHApi.DelSeal(model);
+                JHApi.DelSeal(model);
 
                 LogHelper.WriteLog("jhlx", jhlx.ToString());
                 model.userName = username;
