@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Windows.Forms;
 using JalteNor.Utilities;
-using JalteNor.Model;
 using Newtonsoft.Json;
 using JalteNor.Api;
 using System.Runtime.InteropServices;
